@@ -1,0 +1,50 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class camerashake : MonoBehaviour
+{
+    public Vector3 originalpos;
+    public float mag;
+    public float speed;
+    public float rmag;
+    public float rspeed;
+    public Vector3 originalrot;
+    
+    void FixedUpdate()
+    {
+        float ix = Mathf.Sin(Time.time * speed) * mag + originalpos.x;
+        // Y uses half the X frequency, so the position traces a figure-eight about originalpos.
+        float iy = Mathf.Cos(Time.time * speed / 2) * mag + originalpos.y;
+        float rx = Mathf.Sin(Time.time * rspeed) * rmag + originalrot.x;
+        float ry = Mathf.Cos(Time.time * rspeed / 2) * rmag + originalrot.y;
+
+        // originalrot is overwritten every step from quaternion components, not angles.
+        originalrot = new Vector3(transform.rotation.x-rx,transform.rotation.y-ry,transform.rotation.z);
+        transform.localPosition = new Vector3(ix,iy,originalpos.z);
+    }
+
+    public void ShakeFunc(float duration, float magnitude)
+    {
+        StartCoroutine(Shake(duration, magnitude));
+    }
+
+    /// <summary>
+    /// Jitters up to magnitude around originalpos each frame for duration seconds, then snaps back
+    /// to it.
+    /// </summary>
+    public IEnumerator Shake (float duration, float magnitude)
+    {
+        float elasped = 0.0f;
+        while (elasped < duration)
+        {
+            float x = Random.Range(-1f, 1f) * magnitude + originalpos.x;
+            float y = Random.Range(-1f, 1f) * magnitude + originalpos.y;
+            transform.localPosition = new Vector3(x,y, originalpos.z);
+            elasped += Time.deltaTime;
+            yield return null;
+        }
+        transform.localPosition = originalpos;
+    }
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+
+/// <summary>
+/// Responsible for slightly modifying and randomly rotating the components attached to this.
+/// </summary>
+public class randomizerotation : MonoBehaviour
+{
+    /// <summary>
+    /// x and y adjust pitch and roll; z is unused.
+    /// </summary>
+    public Vector3 offset; // slight adjustment
+    private void Awake()
+    {
+        Quaternion ogrot = transform.localRotation;
+        // Adds raw quaternion components to the offsets, not Euler angles, and randomizes yaw from
+        // 0 to 359.
+        GetComponent<Transform>().localRotation = Quaternion.Euler(ogrot.x + offset.x, Random.Range(0, 360), ogrot.z + offset.y);
+    }
+}
