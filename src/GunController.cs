@@ -347,7 +347,7 @@ public class GunController : Being
                 if(!mission.activeSelf)
                     mission.SetActive(true);
                 // The challenge is set for player 0 only, in three waves of three catalogue[2]
-                // enemies; stopevents 2 ends this stage.
+                // enemies; reward event 2 ends this stage.
                 if(p.SendText(transform,"talk to GUN",new string[]{"3"},new string[]{"3"},new string[]{"3"}))
                 {
                     p.players[0].d.SetChallenge("boss",p.matcat[3],Mathf.Infinity,7,new string[]{"i am alive, i am breathing"},
@@ -356,14 +356,14 @@ public class GunController : Being
                         p.catalogue[2],p.catalogue[2]},new List<Being>(){
                     p.catalogue[2],p.catalogue[2],p.catalogue[2]},
                     new List<Being>(){p.catalogue[2],p.catalogue[2],p.catalogue[2]}},
-                    stopevents:new int[]{2});
+                    rewards:new int[]{2});
                     for(int i=0;i<p.players.Length;i++)
                         p.ForceText(p.players[i],new string[]{"1354RR$RR@$@$$@$RRRRR$"});
                 }                
             }
             else
             {  
-                p.SendText(transform,"talk to GUN",new string[]{"is this love?"},rc: true, sc: 5);
+                p.SendText(transform,"talk to GUN",new string[]{"is this love?"},forcefriend: true, range: 5);
                 
             }
             // The timer in Update counts frames, and this adds time-scaled progress on top, so

@@ -281,7 +281,7 @@ public class LostInnocence : Boss
         // Starts an attack when any player is within range and the cooldown is positive.
         if ((from player in p.players
             where Vector3.Distance(player.transform.position, transform.position) < range
-            select p.id).Any() && attackBuffer > 0)
+            select player.id).Any() && attackBuffer > 0)
         {
             Debug.Log("goofing around");
             attackBuffer -= 100 * Time.deltaTime;

@@ -7,8 +7,7 @@ using UnityEngine.Audio;
 /// Music track settings. minlocation and maxlocation bound where it plays, and fightsong is a
 /// combat alternative.
 /// </summary>
-[System.Serializable]
-public class Song
+public partial class Song
 {
     public string name;
     public bool active;
