@@ -129,6 +129,9 @@ namespace UnityEngine
     {
         internal static readonly HashSet<(Collider, Collider)> contacts = new HashSet<(Collider, Collider)>();
 
+        // Bodies this close still touch, so a body resting on another keeps its contact.
+        const float contactOffset = 0.01f;
+
         static List<Collider> Colliders() =>
             Engine.Scene().Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<Collider>().ToList();
 
@@ -189,7 +192,7 @@ namespace UnityEngine
                 Collider a = colliders[i], b = colliders[j];
                 Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
                 if (ra == null && rb == null || ra == rb) continue;
-                if (!Touches(a, b.center, b.worldRadius)) continue;
+                if (!Touches(a, b.center, b.worldRadius + contactOffset)) continue;
                 var pair = (a, b);
                 now.Add(pair);
                 bool begins = !contacts.Contains(pair);
@@ -227,6 +230,7 @@ namespace UnityEngine
             var normal = a.center - b.center;
             normal = normal.magnitude > 0 ? normal.normalized : Vector3.up;
             float depth = a.worldRadius + b.worldRadius - Vector3.Distance(a.center, b.center);
+            if (depth <= 0) return;
             float share = da && db ? depth / 2 : depth;
             if (da) Push(ra, normal, share);
             if (db) Push(rb, -normal, share);
