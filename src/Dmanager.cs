@@ -200,12 +200,12 @@ public class Dmanager : MonoBehaviour
                 // list from ending a wave twice.
                 if(curwave.Count == 0 && respawn)
                 {
-                    // wavecount 1 means the last wave is gone; EndChallenge runs and then the next
-                    // line still reads wavelist[wavecount - 2].
+                    // wavecount 1 means the last wave is gone and the challenge is won.
                     if(wavecount == 1)
                     {
                         EndChallenge(true, challengerewards);
                     }
+                    else
                     StartCoroutine(repopulatewave(wavelist[wavecount - 2]));
                     respawn = false;
                 }
@@ -485,20 +485,19 @@ public class Dmanager : MonoBehaviour
 
         for(int i = 0; i < conditionlist.Count; i++)
         {
+            // The time EndChallenge reports counts for a "complete in under" condition it beats.
+            if(conditionlist[i].Contains("complete in under") && id.Contains("elapsed"))
+            {
+                
+                float elapsed = float.Parse(id.Replace("elapsed", ""));
+                float time = float.Parse(conditionlist[i].Replace("complete in under ", "").Replace(" seconds", ""));
+                if(elapsed < time)
+                {
+                    id = conditionlist[i];
+                }
+            }
             if(conditionlist[i].Contains(id) == true)
             {
-                // Checks "elasped" while EndChallenge sends "elapsed", so this time branch only
-                // runs for ids spelled the former way.
-                if(conditionlist[i].Contains("complete in under") && id.Contains("elasped"))
-                {
-                    
-                    float elapsed = float.Parse(id.Replace("elasped", ""));
-                    float time = float.Parse(conditionlist[i].Replace("complete in under ", "").Replace(" seconds", ""));
-                    if(elapsed < time)
-                    {
-                        id = conditionlist[i];
-                    }
-                }
                 counts[i] -= 1;
                 desiredColor = Color.magenta;
                 colortimer = 100f;

@@ -32,7 +32,7 @@ public class PreLoader : MonoBehaviour
     public List<Transform[]> parties;
     public LayerMask damagelayers;
     public AudioManager audiomanager;
-    public Vector3[] vel = new Vector3[20];
+    public Vector3[] vel = new Vector3[26];
     public RenderTexture[] rtexs;
     public forever hall;
     public Boss boss;

@@ -6,10 +6,9 @@ public class movebitchote : MonoBehaviour
     public float scrolldirection = 1f;
 
     /// <summary>
-    /// Unity calls OnTriggerStay or OnCollisionStay, not this name, so this only runs if invoked
-    /// directly.
+    /// Moves along while it stays in a "movebitch" trigger.
     /// </summary>
-    private void OnColliderStay(Collider col){
+    private void OnTriggerStay(Collider col){
     
         if(col.gameObject.tag == "movebitch"){
             transform.Translate(new Vector3(0, -scrolldirection, 0) * Time.deltaTime);

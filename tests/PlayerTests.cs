@@ -66,4 +66,40 @@ public class PlayerTests
         Assert.False(player.isPause);
         Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
     }
+
+    [Fact]
+    public void Respawn_SendsAPlayerBackAndResetsTheWorldWhenAllAreDown()
+    {
+        var scene = GameScene.Load(2);
+        var p = scene.preloader;
+        var (a, b) = (scene.players[0], scene.players[1]);
+        var errors = Scene.Errors();
+        var scale = b.visplane.transform.localScale;
+        b.transform.position = new Vector3(40, 1, 40);
+        b.health = -5;
+        Engine.Frame(2);
+        Assert.True(Vector3.Distance(p.ogpos[1], b.transform.position) < 0.1f);
+        Assert.Equal(100, b.health);
+        Engine.Frame(30);
+        Assert.True(b.visplane.transform.localScale.x < scale.x / 2);
+        Engine.Frame(80);
+        Assert.Equal(scale.x, b.visplane.transform.localScale.x, 2);
+        Assert.Equal(1, b.deaths);
+        Assert.Equal(0, a.deaths);
+
+        var level = new GameObject("level");
+        p.curgame.Add(level);
+        scene.hall.halls = 3;
+        scene.boss.health = 1;
+        a.health = b.health = 0;
+        Engine.Frame(2);
+        Assert.False(level);
+        Assert.Equal(1, scene.hall.halls);
+        Assert.Equal(scene.boss.maxHealth, scene.boss.health);
+        Assert.Equal(100, a.health);
+        Engine.Frame(110);
+        Assert.Equal(2, b.deaths);
+        Assert.Equal(1, a.deaths);
+        Assert.Empty(errors.ToString());
+    }
 }
