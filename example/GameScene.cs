@@ -150,6 +150,8 @@ public class GameScene
 
     PlayerController MakePlayer(int i, PreLoader p, Transform views)
     {
+        // Player 0's Dmanager is made first, so it updates before the player's own respawn.
+        var dgo = i == 0 ? Make("Dmanager") : null;
         var go = Make("player" + i, null, p.ogpos[i]);
         go.tag = "player";
         go.layer = PlayerLayer;
@@ -194,7 +196,7 @@ public class GameScene
         p.particles.Add(planeparticles.AddComponent<ParticleSystem>());
         planeparticles.AddComponent<ParticleSystemRenderer>().material = new Material();
 
-        var dgo = Make("Dmanager", go.transform);
+        dgo.transform.SetParent(go.transform);
         var d = player.d = dgo.AddComponent<Dmanager>();
         d.p = p;
         d.playerscript = player;

@@ -102,4 +102,75 @@ public class PlayerTests
         Assert.Equal(1, a.deaths);
         Assert.Empty(errors.ToString());
     }
+
+    [Fact]
+    public void Talking_QueuesTypesAndAdvancesLines()
+    {
+        var scene = GameScene.Load(1);
+        var p = scene.preloader;
+        var player = scene.players[0];
+        var creature = Scene.Make("creature", new Vector3(0, 1, 3));
+        creature.SetActive(true);
+        p.GenerateText(creature.transform, "talk to creature", new[] { "I" }, new[] { "will be" }, new[] { "chum" });
+        Assert.Empty(player.textqueue);
+
+        Scene.Press(player, "interact", 1);
+        p.GenerateText(creature.transform, "talk to creature", new[] { "I" }, new[] { "will be" }, new[] { "chum" });
+        Assert.Equal("I\n  will be\n     chum", player.textqueue.Single());
+        Assert.Contains(creature.transform, p.parties[0]);
+        Assert.Equal(1, player.d.totalcombo);
+        p.ForceText(player, new[] { "second line" });
+        Scene.Press(player, "interact", 0);
+        Engine.Frame(60);
+        Assert.True(player.istalking);
+        Assert.Equal("I\n  will be\n     chum", player.d.console.text);
+
+        Scene.Press(player, "interact", 1);
+        Engine.Frame(30);
+        Assert.Equal("second line", player.d.console.text);
+        Assert.False(p.SendText(creature.transform, "talk to creature", new[] { "busy" }));
+        Assert.Empty(player.textqueue);
+    }
+
+    [Fact]
+    public void Talking_SendTextRecruitsOnFriendlyWordsOnly()
+    {
+        var scene = GameScene.Load(1);
+        var p = scene.preloader;
+        var player = scene.players[0];
+        var creature = Scene.Make("creature", new Vector3(0, 1, 3));
+        creature.SetActive(true);
+        Scene.Press(player, "interact", 1);
+        Assert.True(p.SendText(creature.transform, "talk", new[] { "I" }, new[] { "can't be" }, new[] { "friend" }));
+        Assert.DoesNotContain(creature.transform, p.parties[0]);
+        player.istalking = false;
+        Assert.True(p.SendText(creature.transform, "talk", new[] { "I" }, new[] { "can't be" }, new[] { "friend" }, null, true));
+        Assert.Contains(creature.transform, p.parties[0]);
+        player.istalking = false;
+        creature.transform.position = new Vector3(0, 1, 20);
+        Assert.False(p.SendText(creature.transform, "talk", new[] { "far" }, null, false, 10));
+        Assert.True(p.SendText(creature.transform, "talk", new[] { "far" }, null, false, 30));
+    }
+
+    [Fact]
+    public void Party_RecruitsAndAnnouncesALoss()
+    {
+        var scene = GameScene.Load(2);
+        var p = scene.preloader;
+        var b = scene.players[1];
+        var friend = Scene.Make("friend");
+        p.AddToParty(friend.transform, 1);
+        Assert.Equal(new[] { b.transform, friend.transform }, p.parties[1]);
+        Assert.Equal("mat4", p.particles[1].GetComponent<ParticleSystemRenderer>().material.name);
+        Assert.True(p.particles[1].isPlaying);
+        Assert.Same(b.d.sounds[3], b.d.speaker.clip);
+
+        p.RemoveFromParty(friend.transform);
+        Assert.Equal(new[] { b.transform }, p.parties[1]);
+        Assert.Equal("party member lost :(", b.textqueue.Single());
+        Assert.Empty(scene.players[0].textqueue);
+        p.AddToParty(friend.transform, 1);
+        p.RemoveFromParty(friend.transform, false);
+        Assert.Single(b.textqueue);
+    }
 }
