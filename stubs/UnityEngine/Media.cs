@@ -88,13 +88,7 @@ namespace UnityEngine
 
     public class MeshFilter : Component
     {
-        [SerializeField] Mesh m_Mesh;
-
-        public Mesh sharedMesh
-        {
-            get { return m_Mesh; }
-            set { m_Mesh = value; }
-        }
+        [field: SerializeField] public Mesh sharedMesh { get; set; }
     }
 
     public class Renderer : Component
@@ -151,27 +145,11 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        [SerializeField] Color m_BackgroundColor;
-        [SerializeField] float m_FieldOfView = 60;
-        [SerializeField] RenderTexture m_TargetTexture;
+        [field: SerializeField] public Color backgroundColor { get; set; }
 
-        public Color backgroundColor
-        {
-            get { return m_BackgroundColor; }
-            set { m_BackgroundColor = value; }
-        }
+        [field: SerializeField] public float fieldOfView { get; set; } = 60;
 
-        public float fieldOfView
-        {
-            get { return m_FieldOfView; }
-            set { m_FieldOfView = value; }
-        }
-
-        public RenderTexture targetTexture
-        {
-            get { return m_TargetTexture; }
-            set { m_TargetTexture = value; }
-        }
+        [field: SerializeField] public RenderTexture targetTexture { get; set; }
     }
 
     public class Animator : Behaviour
@@ -198,27 +176,11 @@ namespace UnityEngine
 
     public class AudioSource : AudioBehaviour
     {
-        [SerializeField] AudioClip m_Clip;
-        [SerializeField] float m_Pitch = 1;
-        [SerializeField] float m_Volume = 1;
+        [field: SerializeField] public AudioClip clip { get; set; }
 
-        public AudioClip clip
-        {
-            get { return m_Clip; }
-            set { m_Clip = value; }
-        }
+        [field: SerializeField] public float pitch { get; set; } = 1;
 
-        public float pitch
-        {
-            get { return m_Pitch; }
-            set { m_Pitch = value; }
-        }
-
-        public float volume
-        {
-            get { return m_Volume; }
-            set { m_Volume = value; }
-        }
+        [field: SerializeField] public float volume { get; set; } = 1;
 
         public bool isPlaying { get; private set; }
 
@@ -249,34 +211,13 @@ namespace UnityEngine.Video
 
     public class VideoPlayer : Behaviour
     {
-        [SerializeField] VideoClip m_Clip;
-        [SerializeField] float m_PlaybackSpeed = 1;
-        [SerializeField] VideoRenderMode m_RenderMode;
-        [SerializeField] RenderTexture m_TargetTexture;
+        [field: SerializeField] public VideoClip clip { get; set; }
 
-        public VideoClip clip
-        {
-            get { return m_Clip; }
-            set { m_Clip = value; }
-        }
+        [field: SerializeField] public float playbackSpeed { get; set; } = 1;
 
-        public float playbackSpeed
-        {
-            get { return m_PlaybackSpeed; }
-            set { m_PlaybackSpeed = value; }
-        }
+        [field: SerializeField] public VideoRenderMode renderMode { get; set; }
 
-        public VideoRenderMode renderMode
-        {
-            get { return m_RenderMode; }
-            set { m_RenderMode = value; }
-        }
-
-        public RenderTexture targetTexture
-        {
-            get { return m_TargetTexture; }
-            set { m_TargetTexture = value; }
-        }
+        [field: SerializeField] public RenderTexture targetTexture { get; set; }
 
         public double time { get; set; }
 
@@ -287,7 +228,7 @@ namespace UnityEngine.Video
         // Time runs on while it plays, by the frame's time times the speed, up to the clip's end.
         internal void Advance()
         {
-            if (isPlaying && m_Clip) time = System.Math.Min(time + Time.step * m_PlaybackSpeed, m_Clip.length);
+            if (isPlaying && clip) time = System.Math.Min(time + Time.step * playbackSpeed, clip.length);
         }
     }
 }

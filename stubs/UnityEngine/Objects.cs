@@ -171,13 +171,7 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        [SerializeField] bool m_Enabled = true;
-
-        public bool enabled
-        {
-            get { return m_Enabled; }
-            set { m_Enabled = value; }
-        }
+        [field: SerializeField] public bool enabled { get; set; } = true;
     }
 
     public class MonoBehaviour : Behaviour

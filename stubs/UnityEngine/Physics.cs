@@ -16,23 +16,13 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
-        [SerializeField] bool m_FreezeRotation;
-        [SerializeField] bool m_IsKinematic;
         internal Vector3 force;
 
         public Vector3 velocity { get; set; }
 
-        public bool freezeRotation
-        {
-            get { return m_FreezeRotation; }
-            set { m_FreezeRotation = value; }
-        }
+        [field: SerializeField] public bool freezeRotation { get; set; }
 
-        public bool isKinematic
-        {
-            get { return m_IsKinematic; }
-            set { m_IsKinematic = value; }
-        }
+        [field: SerializeField] public bool isKinematic { get; set; }
 
         public Vector3 position
         {
@@ -61,18 +51,12 @@ namespace UnityEngine
         {
         }
 
-        internal bool Dynamic => !m_IsKinematic;
+        internal bool Dynamic => !isKinematic;
     }
 
     public class Collider : Component
     {
-        [SerializeField] bool m_IsTrigger;
-
-        public bool isTrigger
-        {
-            get { return m_IsTrigger; }
-            set { m_IsTrigger = value; }
-        }
+        [field: SerializeField] public bool isTrigger { get; set; }
 
         internal Rigidbody attachedRigidbody
         {
@@ -91,20 +75,14 @@ namespace UnityEngine
 
     public class SphereCollider : Collider
     {
-        [SerializeField] float m_Radius = 0.5f;
-
-        public float radius
-        {
-            get { return m_Radius; }
-            set { m_Radius = value; }
-        }
+        [field: SerializeField] public float radius { get; set; } = 0.5f;
 
         internal override float worldRadius
         {
             get
             {
                 var s = transform.lossyScale;
-                return m_Radius * System.Math.Max(System.Math.Abs(s.x), System.Math.Max(System.Math.Abs(s.y), System.Math.Abs(s.z)));
+                return radius * System.Math.Max(System.Math.Abs(s.x), System.Math.Max(System.Math.Abs(s.y), System.Math.Abs(s.z)));
             }
         }
     }

@@ -12,46 +12,31 @@ namespace UnityEngine
 
     public class Transform : Component
     {
-        [SerializeField] Vector3 m_LocalPosition;
-        [SerializeField] Quaternion m_LocalRotation = Quaternion.identity;
-        [SerializeField] Vector3 m_LocalScale = Vector3.one;
         Transform m_Parent;
         internal readonly List<Transform> children = new List<Transform>();
 
-        public Vector3 localPosition
-        {
-            get { return m_LocalPosition; }
-            set { m_LocalPosition = value; }
-        }
+        [field: SerializeField] public Vector3 localPosition { get; set; }
 
-        public Quaternion localRotation
-        {
-            get { return m_LocalRotation; }
-            set { m_LocalRotation = value; }
-        }
+        [field: SerializeField] public Quaternion localRotation { get; set; } = Quaternion.identity;
 
-        public Vector3 localScale
-        {
-            get { return m_LocalScale; }
-            set { m_LocalScale = value; }
-        }
+        [field: SerializeField] public Vector3 localScale { get; set; } = Vector3.one;
 
         public Vector3 localEulerAngles
         {
-            get { return m_LocalRotation.eulerAngles; }
-            set { m_LocalRotation = Quaternion.Euler(value); }
+            get { return localRotation.eulerAngles; }
+            set { localRotation = Quaternion.Euler(value); }
         }
 
         public Vector3 position
         {
-            get { return m_Parent == null ? m_LocalPosition : m_Parent.TransformPoint(m_LocalPosition); }
-            set { m_LocalPosition = m_Parent == null ? value : m_Parent.InverseTransformPoint(value); }
+            get { return m_Parent == null ? localPosition : m_Parent.TransformPoint(localPosition); }
+            set { localPosition = m_Parent == null ? value : m_Parent.InverseTransformPoint(value); }
         }
 
         public Quaternion rotation
         {
-            get { return m_Parent == null ? m_LocalRotation : m_Parent.rotation * m_LocalRotation; }
-            set { m_LocalRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
+            get { return m_Parent == null ? localRotation : m_Parent.rotation * localRotation; }
+            set { localRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
         }
 
         public Vector3 eulerAngles
@@ -87,7 +72,7 @@ namespace UnityEngine
         internal Transform root => m_Parent == null ? this : m_Parent.root;
 
         internal Vector3 lossyScale =>
-            m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale);
+            m_Parent == null ? localScale : Vector3.Scale(m_Parent.lossyScale, localScale);
 
         // Keeps the world position, rotation and scale, as the engine does.
         public void SetParent(Transform p)
@@ -99,7 +84,7 @@ namespace UnityEngine
             position = pos;
             rotation = rot;
             var ps = p == null ? Vector3.one : p.lossyScale;
-            m_LocalScale = new Vector3(Divide(scale.x, ps.x), Divide(scale.y, ps.y), Divide(scale.z, ps.z));
+            localScale = new Vector3(Divide(scale.x, ps.x), Divide(scale.y, ps.y), Divide(scale.z, ps.z));
         }
 
         static float Divide(float a, float b) => b == 0 ? a : a / b;
@@ -115,15 +100,15 @@ namespace UnityEngine
 
         public Vector3 TransformPoint(Vector3 position)
         {
-            var local = m_LocalPosition + Quaternion.Rotate(m_LocalRotation, Vector3.Scale(m_LocalScale, position));
+            var local = localPosition + Quaternion.Rotate(localRotation, Vector3.Scale(localScale, position));
             return m_Parent == null ? local : m_Parent.TransformPoint(local);
         }
 
         internal Vector3 InverseTransformPoint(Vector3 position)
         {
             var p = m_Parent == null ? position : m_Parent.InverseTransformPoint(position);
-            var v = Quaternion.Rotate(Quaternion.Inverse(m_LocalRotation), p - m_LocalPosition);
-            return new Vector3(Divide(v.x, m_LocalScale.x), Divide(v.y, m_LocalScale.y), Divide(v.z, m_LocalScale.z));
+            var v = Quaternion.Rotate(Quaternion.Inverse(localRotation), p - localPosition);
+            return new Vector3(Divide(v.x, localScale.x), Divide(v.y, localScale.y), Divide(v.z, localScale.z));
         }
 
         public void LookAt(Transform target) => LookAt(target, Vector3.up);
@@ -136,7 +121,7 @@ namespace UnityEngine
         public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo)
         {
             var euler = Quaternion.Euler(xAngle, yAngle, zAngle);
-            if (relativeTo == Space.Self) m_LocalRotation = m_LocalRotation * euler;
+            if (relativeTo == Space.Self) localRotation = localRotation * euler;
             else rotation = euler * rotation;
         }
 

@@ -4,20 +4,9 @@ namespace UnityEngine.UI
 {
     public class Graphic : MonoBehaviour
     {
-        [SerializeField] Color m_Color = new Color(1, 1, 1, 1);
-        [SerializeField] Material m_Material;
+        [field: UnityEngine.SerializeField] public virtual Color color { get; set; } = new Color(1, 1, 1, 1);
 
-        public virtual Color color
-        {
-            get { return m_Color; }
-            set { m_Color = value; }
-        }
-
-        public virtual Material material
-        {
-            get { return m_Material; }
-            set { m_Material = value; }
-        }
+        [field: UnityEngine.SerializeField] public virtual Material material { get; set; }
     }
 
     public class MaskableGraphic : Graphic
@@ -41,13 +30,7 @@ namespace TMPro
 {
     public class TMP_Text : UnityEngine.UI.MaskableGraphic
     {
-        [UnityEngine.SerializeField] string m_text = "";
-
-        public virtual string text
-        {
-            get { return m_text; }
-            set { m_text = value; }
-        }
+        [field: UnityEngine.SerializeField] public virtual string text { get; set; } = "";
     }
 
     public class TextMeshProUGUI : TMP_Text
@@ -56,12 +39,6 @@ namespace TMPro
 
     public class TMP_Dropdown : UnityEngine.UI.Selectable
     {
-        [UnityEngine.SerializeField] int m_Value;
-
-        public int value
-        {
-            get { return m_Value; }
-            set { m_Value = value; }
-        }
+        [field: UnityEngine.SerializeField] public int value { get; set; }
     }
 }
