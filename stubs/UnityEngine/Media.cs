@@ -180,7 +180,14 @@ namespace UnityEngine
 
         [field: SerializeField] public float pitch { get; set; } = 1;
 
-        [field: SerializeField] public float volume { get; set; } = 1;
+        [SerializeField] float m_Volume = 1;
+
+        // The engine keeps the volume within 0 and 1.
+        public float volume
+        {
+            get { return m_Volume; }
+            set { m_Volume = Mathf.Clamp(value, 0, 1); }
+        }
 
         public bool isPlaying { get; private set; }
 
