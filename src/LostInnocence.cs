@@ -257,11 +257,11 @@ public class LostInnocence : Boss
                         p.players[i].health = 0;
                         p.hall.world = 1;
                         p.hall.SetWorld();
-                        p.Respawn(0);
                         p.players[i].visplane.material.SetFloat("grayScale", 0f);
                         p.players[i].visplane.material.SetTexture("_SideTex", null);
 
                     }
+                    p.Respawn(0);
                     // Infinite hall count and deactivation stop this branch from running again.
                     p.hall.hallcount = Mathf.Infinity;
                 isactivated = false;
