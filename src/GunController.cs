@@ -205,7 +205,7 @@ public class GunController : Being
         // wait, so small knocks can land every frame.
         if(hittime>=100 && health>0)
         {
-            float dmg = p.TakeDamage(col.gameObject, rb, defense, poise, "hit speedrunner", hitsound);
+            float dmg = p.TakeDamage(col.gameObject, rb, defense, poise, "hit GUN", hitsound);
             health -= dmg;
             if(dmg > 2)
             {
