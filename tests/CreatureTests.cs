@@ -275,4 +275,19 @@ public class CreatureTests
         Engine.Frame(5);
         Assert.True(r.footstep.isPlaying);
     }
+
+    [Fact]
+    public void Party_RecruitedBeingsStopChasingAndFollowTheirPlayer()
+    {
+        var scene = GameScene.Load(1);
+        var (p, player) = (scene.preloader, scene.players[0]);
+        var r = Runner(new Vector3(30, 1, 10), player.gameObject);
+        var g = Gun(new Vector3(-30, 1, 10), 1);
+        var c = LostChild(new Vector3(0, 1, 30), 5);
+        foreach (var being in new Being[] { r, g, c }) p.AddToParty(being.transform, 0);
+        Engine.Frame(50);
+        Assert.Equal((0f, 0f, 0f), (r.runspeed, g.speed, c.crawlspeed));
+        Assert.All(new Being[] { r, g, c }, b => Assert.Same(player.transform, b.ignore[0]));
+        Assert.All(new Being[] { r, g, c }, b => Assert.InRange(Vector3.Distance(b.transform.position, player.transform.position), 9, 25));
+    }
 }
