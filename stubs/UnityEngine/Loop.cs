@@ -11,7 +11,7 @@ namespace UnityEngine
 {
     public static class Time
     {
-        public const float step = 0.02f;
+        internal const float step = 0.02f;
         public static float deltaTime => step * timeScale;
         public static float time { get; internal set; }
         public static float realtimeSinceStartup { get; internal set; }
@@ -72,8 +72,6 @@ namespace UnityEngine
         static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
         static int frame;
         static int loading;
-
-        public static int frameCount => frame;
 
         // Clears the scene, the assets, time and input, as a fresh start of the player.
         public static void Reset()

@@ -103,7 +103,7 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public bool activeSelf => m_Active;
 
-        public bool activeInHierarchy =>
+        internal bool activeInHierarchy =>
             m_Active && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
         internal bool InScene => !destroyed && !transform.root.gameObject.isPrefab;
