@@ -151,9 +151,8 @@ namespace UnityEngine
         {
             float dt = Time.deltaTime;
             var colliders = Colliders();
-            foreach (var rb in colliders.Select(c => c.attachedRigidbody)
-                         .Concat(Engine.Scene().Where(g => g.activeInHierarchy).SelectMany(g => g.components)
-                             .OfType<Rigidbody>()).Where(rb => rb != null).Distinct().ToList())
+            foreach (var rb in Engine.Scene().Where(g => g.activeInHierarchy).SelectMany(g => g.components)
+                         .OfType<Rigidbody>().ToList())
             {
                 if (rb.Dynamic)
                 {
