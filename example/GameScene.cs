@@ -70,6 +70,7 @@ public class GameScene
         var spitshot = spit.AddComponent<Projectile>();
         spitshot.rb = spit.AddComponent<Rigidbody>();
         spitshot.decay = 100;
+        spitshot.speed = 500;
         foreach (var b in new[] { Bullet<lightbullet>("lightbullet"), Bullet<lightbullet>("bossbullet") })
         {
             var shot = b.GetComponent<lightbullet>();

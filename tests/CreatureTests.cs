@@ -168,19 +168,21 @@ public class CreatureTests
     {
         var scene = GameScene.Load(1);
         var player = scene.players[0];
-        scene.preloader.poisonspit.GetComponent<Projectile>().speed = 300;
         var c = LostChild(new Vector3(3, 1, -12), 2);
         Engine.Frame(100);
         Assert.True(!c.circling && c.transform.position.z > -11);
         Engine.Frame(60);
         Assert.True(c.circling);
 
+        player.transform.position = c.transform.position - Vector3.forward * 10;
         c.Spit();
         Engine.Frame(2);
         var spit = GameObject.Find("poisonspit(Clone)").GetComponent<Rigidbody>();
         Assert.True(Towards(spit.velocity, spit.position, player.aim.position));
+        for (int i = 0; i < 50 && Vector3.Distance(spit.position, player.aim.position) > 1; i++) Engine.Frame(1);
+        Assert.True(Vector3.Distance(spit.position, player.aim.position) < 1);
 
-        Engine.Frame(65);
+        Engine.Frame(22);
         Assert.True(c.attack);
         Assert.Equal("die33", c.gameObject.tag);
         Engine.Frame(25);
@@ -268,12 +270,16 @@ public class CreatureTests
     }
 
     [Fact]
-    public void Runner_StepsWhileUprightOnTheGround()
+    public void Runner_StepsWhileUprightOnTheGroundWithNoTargetInReach()
     {
         var scene = GameScene.Load(1);
-        var r = Runner(new Vector3(30, 1, 0), scene.players[0].gameObject);
+        var errors = Scene.Errors();
+        var r = Runner(new Vector3(80, 1, 0), scene.players[0].gameObject);
         Engine.Frame(5);
         Assert.True(r.footstep.isPlaying);
+        Engine.Frame(95);
+        Assert.Null(r.target);
+        Assert.Empty(errors.ToString());
     }
 
     [Fact]

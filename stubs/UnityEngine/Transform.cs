@@ -113,8 +113,10 @@ namespace UnityEngine
 
         public void LookAt(Transform target) => LookAt(target, Vector3.up);
 
-        public void LookAt(Transform target, Vector3 worldUp) =>
-            rotation = Quaternion.LookRotation(target.position - position, worldUp);
+        public void LookAt(Transform target, Vector3 worldUp)
+        {
+            if (target) rotation = Quaternion.LookRotation(target.position - position, worldUp);
+        }
 
         public void Rotate(float xAngle, float yAngle, float zAngle) => Rotate(xAngle, yAngle, zAngle, Space.Self);
 
