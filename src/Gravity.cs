@@ -35,14 +35,14 @@ public class Gravity : MonoBehaviour
             // added into the last origin.
             radius = new float[filter.sharedMesh.vertexCount / frequency];
             origins = new Vector3[filter.sharedMesh.vertexCount / frequency];
-            for(int i = 0; i < filter.sharedMesh.vertexCount; i++)
+            for(int i = 0; i <= filter.sharedMesh.vertexCount; i++)
             {
-                if(count >= frequency)
+                if(count >= frequency && bigcount < origins.Length - 1 || i == filter.sharedMesh.vertexCount)
                 {
                     radius[bigcount] = dradius;
-                    // An origin is averaged only when the next group starts, so the final group
-                    // stays a raw sum with radius 0. For example, 10 vertices with frequency 4
-                    // give 2 origins: one average of four, and a sum of six.
+                    // An origin is averaged when the next group starts, and the last one, which
+                    // also takes the leftover vertices, once every vertex is added. For example,
+                    // 10 vertices with frequency 4 give 2 origins: an average of four, and of six.
                     origins[bigcount] /= count;
                     if(visualize == true)
                     {
@@ -59,6 +59,7 @@ public class Gravity : MonoBehaviour
                     
                     
                 }
+                if(i == filter.sharedMesh.vertexCount) break;
                 // Vertices are turned into world space once here, so the origins do not follow the
                 // object if it moves later.
                 vertices[i] = gameObject.transform.TransformPoint(vertices[i]);

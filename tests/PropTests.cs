@@ -19,7 +19,7 @@ public class PropTests
         var g = Add<Gravity>("planet", V(20, 1, 0));
         g.filter = g.gameObject.AddComponent<MeshFilter>();
         var ring = new[] { Vector3.left, Vector3.right, Vector3.forward, -Vector3.forward };
-        g.filter.sharedMesh = new Mesh { vertices = ring.Concat(ring).ToArray() };
+        g.filter.sharedMesh = new Mesh { vertices = ring.Concat(ring.Select(v => v + V(-60, 0, 0))).ToArray() };
         (g.frequency, g.dradius, g.multiplier) = (4, 30, 1);
         Wake(g);
         Engine.Frame(3);
@@ -28,10 +28,15 @@ public class PropTests
 
         player.transform.position = V(-20, 1, 0);
         Engine.Frame(2);
+        Assert.True(Near(V(-40, 1, 0), player.origins.Single()));
+        Assert.True(Near(V(6, 1, 0).normalized, player.downdirection));
+
+        player.transform.position = V(0, 1, 40);
+        Engine.Frame(2);
         Assert.Empty(player.origins);
         Assert.True(Near(Vector3.up, player.downdirection));
 
-        var zone = Add<Gravity>("zone", V(-20, 1, 0));
+        var zone = Add<Gravity>("zone", V(0, 1, 40));
         zone.transform.rotation = Quaternion.Euler(0, 0, 90);
         (zone.fixedDirection, zone.localdir, zone.fixedDir, zone.dradius) = (true, true, Vector3.up, 5);
         Wake(zone);
