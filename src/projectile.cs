@@ -132,8 +132,7 @@ public class Projectile : MonoBehaviour
                         go.GetComponent<Transform>().rotation = Quaternion.Euler(newdir);
                         // The yaw offset is multiplied by count, so the fan widens as count grows.
                         go.GetComponent<Transform>().Rotate(0, tin * count, 0, Space.Self);
-                        // Pushes along the original's forward axis, not the copy's rotated axis.
-                        go.GetComponent<Rigidbody>().AddForce(this.transform.forward * speed);
+                        go.GetComponent<Rigidbody>().AddForce(go.transform.forward * speed);
 
                     }
                 }

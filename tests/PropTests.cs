@@ -147,6 +147,7 @@ public class PropTests
         Engine.Frame(3);
         Assert.Equal(3, GameObject.FindGameObjectsWithTag("shot").Length);
         Assert.True(Near(V(2, 0, 0), pr.rb.velocity));
+        Assert.All(GameObject.FindGameObjectsWithTag("shot"), s => Assert.True(Near(s.transform.forward * 2, s.GetComponent<Rigidbody>().velocity)));
         Engine.Frame(20);
         Assert.Empty(GameObject.FindGameObjectsWithTag("shot"));
 
