@@ -143,11 +143,10 @@ public class RunnerControler : Being
         vel = rb.velocity;
         if (health <= 0f)
         {
+            // Death starts once, on the frame alive is cleared.
+            if (alive) StartCoroutine(Death());
             alive = false;
             rb.freezeRotation = false;
-            // Starts again every frame while health is 0 or below, so several Death coroutines
-            // overlap until the object is destroyed.
-            StartCoroutine(Death());
         }
         else
         {

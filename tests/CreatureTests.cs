@@ -119,7 +119,7 @@ public class CreatureTests
         Assert.Equal(2, player.d.totalcombo);
         Assert.Equal(2, player.visplane.material.GetFloat("grayScale"));
         Engine.Frame(55);
-        Assert.NotNull(GameObject.Find("seeya(Clone)"));
+        Assert.Single(GameObject.FindGameObjectsWithTag("Untagged"), o => o.name == "seeya(Clone)");
         Assert.True(scene.audio.sounds[2].source.isPlaying);
         Engine.Frame(20);
         Assert.False(r);
