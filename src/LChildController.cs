@@ -239,7 +239,7 @@ public class LChildController : Being
         var lookPos = new Vector3(target.position.x + 3,target.position.y,target.position.z);
         var rotation = Quaternion.LookRotation(lookPos - transform.position).eulerAngles;
         transform.rotation = Quaternion.Euler(rotation);
-        transform.Rotate(xOffset + newXPos,90,90,Space.World);        
+        transform.Rotate(xOffset + newXPos,90,90,Space.Self);        
 
         rb.AddForce(transform.up * crawlspeed);
         if(Vector3.Distance(lookPos, this.transform.position) < 3) {circling = true;}
@@ -293,7 +293,7 @@ public class LChildController : Being
         var lookPos = target.position - transform.position;
         var rotation = Quaternion.LookRotation(lookPos).eulerAngles;
         transform.rotation = Quaternion.Euler(rotation);
-        transform.Rotate(0f,90,90f,Space.World);   
+        transform.Rotate(0f,90,90f,Space.Self);   
         yield return new WaitForSeconds(0.5f);
         // Recoils backward, then lunges forward with 4000 force; the die33 tag marks only the
         // recoil window plus 0.1 second of the lunge.
@@ -321,7 +321,7 @@ public class LChildController : Being
         var lookPos = target.position - transform.position;
         var rotation = Quaternion.LookRotation(lookPos).eulerAngles;
         transform.rotation = Quaternion.Euler(rotation);
-        transform.Rotate(0f,90,90f,Space.World);
+        transform.Rotate(0f,90,90f,Space.Self);
         // Force grows with distance, 200 per unit, so farther targets get a harder launch.
         rb.AddForce(transform.up * (Vector3.Distance(target.position, transform.position) * 200));
         gameObject.tag = "die33";

@@ -168,13 +168,8 @@ public class CreatureTests
     {
         var scene = GameScene.Load(1);
         var player = scene.players[0];
-        var c = LostChild(new Vector3(3, 1, -12), 2);
-        Engine.Frame(100);
-        Assert.True(!c.circling && c.transform.position.z > -11);
-        Engine.Frame(60);
-        Assert.True(c.circling);
-
-        player.transform.position = c.transform.position - Vector3.forward * 10;
+        var c = LostChild(new Vector3(3, 1, 10), 0);
+        Engine.Frame(1);
         c.Spit();
         Engine.Frame(2);
         var spit = GameObject.Find("poisonspit(Clone)").GetComponent<Rigidbody>();
@@ -182,14 +177,22 @@ public class CreatureTests
         for (int i = 0; i < 50 && Vector3.Distance(spit.position, player.aim.position) > 1; i++) Engine.Frame(1);
         Assert.True(Vector3.Distance(spit.position, player.aim.position) < 1);
 
-        Engine.Frame(22);
-        Assert.True(c.attack);
+        c.crawlspeed = 2;
+        Engine.Frame(50);
+        Assert.True(!c.circling && c.transform.position.z < 9);
+        for (int i = 0; i < 100 && !c.circling; i++) Engine.Frame(1);
+        Assert.True(c.circling);
+
+        for (int i = 0; i < 60 && !c.attack; i++) Engine.Frame(1);
+        Engine.Frame(2);
+        Assert.True(Towards(c.transform.up, c.transform.position, player.aim.position));
+        Engine.Frame(25);
         Assert.Equal("die33", c.gameObject.tag);
         Engine.Frame(25);
         Assert.True(c.flying.isPlaying);
 
         scene.hall.isboss = true;
-        scene.boss.transform.position = c.transform.position + Vector3.forward * 30;
+        scene.boss.transform.position = c.transform.position + Vector3.right * 30;
         var (before, from) = (c.rb.velocity, c.transform.position);
         c.health = 0;
         Engine.Frame(1);
