@@ -108,8 +108,8 @@ public class authority : MonoBehaviour
             // end.
             curtext = (curtext+(wawa==true ? 1:0))%shpiel.Length;
             
-            // The challenge ends as won once 30 entries are queued.
-            if (slideline.Count == 30) {
+            // A running challenge ends as won once 30 entries are queued.
+            if (slideline.Count == 30 && p.players[0].d.challenge) {
                 p.players[0].d.EndChallenge(true, p.players[0].d.challengerewards);
             }
         }

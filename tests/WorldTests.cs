@@ -142,9 +142,18 @@ public class WorldTests
         Assert.True(first.rb.velocity.z > 1);
         Assert.True(Vector3.Distance(a.slideline[1].transform.position, a.lineStart.position) < 3);
 
+        var p = scene.preloader;
+        player.d.SetChallenge("race", p.matcat[5], float.PositiveInfinity, 6, new[] { "slide for 40 seconds" }, new[] { 1 },
+            p.maps[3], Color.blue, null, new[] { 4 });
         Engine.Frame(30);
         Assert.Equal((30, 30), (a.s.Count, a.slideline.Count));
-        Assert.True(Vector3.Distance(scene.preloader.ogpos[0], player.transform.position) < 0.1f);
+        Assert.True(p.events[4] && !player.d.challenge);
+        Assert.True(Vector3.Distance(p.ogpos[0], player.transform.position) < 0.1f);
+        var combo = player.d.totalcombo;
+        player.transform.position = new Vector3(0, 1, 8);
+        Engine.Frame(10);
+        Assert.Equal(combo, player.d.totalcombo);
+        Assert.True(Vector3.Distance(p.ogpos[0], player.transform.position) > 5);
         Assert.Empty(errors.ToString());
     }
 
