@@ -35,7 +35,7 @@ public class chillman : MonoBehaviour
         // yet done; clearing hitme makes it fire once.
         if (hitme && col.gameObject.tag == "player" && af > 1 && p.events[1] == false) {
             // Three waves: catalogue entries 2, 1, 2, then 1, then 0 twice.
-            p.players[0].d.SetChallenge("wave", p.matcat[0], 180, 4, new string[] {"reach combo 5","reflect lost child into GUN"}, new int[] {1}, p.maps[0], Color.green/1.7f, new List<List<Being>> {new List<Being> {p.catalogue[2],p.catalogue[1],p.catalogue[2]}, new List<Being> {p.catalogue[1]}, new List<Being> {p.catalogue[0],p.catalogue[0]}}, new int[] {1}, 2f);
+            p.players[0].d.SetChallenge("wave", p.matcat[0], 180, 4, new string[] {"reach combo 5","reflect lost child into GUN"}, new int[] {1, 1}, p.maps[0], Color.green/1.7f, new List<List<Being>> {new List<Being> {p.catalogue[2],p.catalogue[1],p.catalogue[2]}, new List<Being> {p.catalogue[1]}, new List<Being> {p.catalogue[0],p.catalogue[0]}}, new int[] {1}, 2f);
             hitme = false;
         }
     }

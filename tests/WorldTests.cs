@@ -223,6 +223,9 @@ public class WorldTests
         Assert.Equal("wave", player.d.challengetype);
         Assert.Equal(new[] { "reach combo 5", "reflect lost child into GUN" }, player.d.conditionlist);
         Assert.Equal(new[] { "being0(Clone)", "being0(Clone)" }, player.d.curwave.Select(b => b.name));
+        Assert.Contains("reflect lost child into GUN: 1", player.d.console.text);
+        player.d.SetCombo("reflect lost child into GUN");
+        Assert.Equal(new[] { "reach combo 5" }, player.d.conditionlist);
         Assert.Empty(errors.ToString());
     }
 
