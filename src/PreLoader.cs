@@ -163,6 +163,7 @@ public class PreLoader : MonoBehaviour
                 // that hierarchy has to exist on every camera.
                 players[i].d = Instantiate(players[0].d, players[i].transform);
                 players[i].d.playerscript = players[i];
+                players[i].d.vel = i;
                 players[i].d.console = players[i].maincam.transform.GetChild(1).GetChild(1).GetComponent<TMP_Text>();
             }
 

@@ -69,7 +69,7 @@ public class CombatTests
     [Fact]
     public void Combo_PathOfHealingGivesHealthBackAndDrawsAnother()
     {
-        var scene = GameScene.Load(1);
+        var scene = GameScene.Load(2);
         var player = scene.players[0];
         var d = player.d;
         Engine.Frame(3);
@@ -86,6 +86,8 @@ public class CombatTests
         Assert.Equal(100, player.health);
         Assert.Single(d.conditionlist);
         Assert.True(d.speaker.isPlaying);
+        Engine.Frame(14);
+        Assert.True(d.console.color.g > 0.9f && scene.players[1].d.console.color.r > 0.9f);
 
         Engine.Frame(260);
         Assert.Equal(0, d.totalcombo);
