@@ -760,14 +760,15 @@ public class PreLoader : MonoBehaviour
     }
 
     /// <summary>
-    /// Checks priorities first and returns the aim of the first one found within 50 units. Each one
-    /// of those must have a PlayerController. After that it checks the interests. The distance
-    /// carries over between the two loops, so an interest must also be nearer than every priority
-    /// already checked.
+    /// Returns the aim of the nearest priority within 50 units; each priority must have a
+    /// PlayerController. Only when there is none, it returns the nearest interest within 50 units.
+    /// The distance carries over between the two loops, so that interest must also be nearer than
+    /// every priority.
     /// </summary>
     public Transform findClosest(Transform t, Transform[] priority = null, List<Transform> ignore = null)
     {
         float distance = Mathf.Infinity;
+        Transform closest = null;
         if (priority == null) priority = priorities;
         if (ignore == null) ignore = new List<Transform>();
         foreach (Transform T in priority)
@@ -779,10 +780,11 @@ public class PreLoader : MonoBehaviour
                 {
                     distance = dis;
                     if (Vector3.Distance(T.position, t.position) <= 50)
-                        return T.GetComponent<PlayerController>().aim;
+                        closest = T;
                 }
             }
         }
+        if (closest) return closest.GetComponent<PlayerController>().aim;
 
         foreach (Transform T in interests)
         {
@@ -793,12 +795,12 @@ public class PreLoader : MonoBehaviour
                 if (dis < distance)
                 {
                     distance = dis;
-                    if (Vector3.Distance(T.position, t.position) <= 50) return T;
+                    if (Vector3.Distance(T.position, t.position) <= 50) closest = T;
                 }
             }
         }
 
-        return null;
+        return closest;
     }
 
     /// <summary>

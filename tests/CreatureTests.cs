@@ -273,6 +273,21 @@ public class CreatureTests
     }
 
     [Fact]
+    public void Chasers_TargetTheNearestPlayerElseTheNearestInterest()
+    {
+        var scene = GameScene.Load(2);
+        var (p, players) = (scene.preloader, scene.players);
+        var c = LostChild(new Vector3(12.5f, 1, 0), 0);
+        Engine.Frame(1);
+        Assert.Same(players[1].aim, c.target);
+
+        foreach (var player in players) player.transform.position += Vector3.forward * 200;
+        foreach (var z in new[] { 30, 10 }) p.AddInterest(GameScene.Make("interest", null, c.transform.position + Vector3.forward * z).transform);
+        Engine.Frame(1);
+        Assert.Equal(10, Vector3.Distance(c.target.position, c.transform.position), 0);
+    }
+
+    [Fact]
     public void Runner_StepsWhileUprightOnTheGroundWithNoTargetInReach()
     {
         var scene = GameScene.Load(1);
