@@ -163,7 +163,9 @@ public class Sightling : Being
                     }
                     else
                     {
-                        // Keeps searching for the nearest target not yet ignored.
+                        // Keeps searching for the nearest target not yet ignored; a refused
+                        // target joins ignore first.
+                        if (target) ignore.Add(target);
                         target = p.findClosest(transform, new Transform[] { }, ignore); // continue to find closest
                     }
                 }

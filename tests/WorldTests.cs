@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Video;
@@ -174,6 +175,21 @@ public class WorldTests
         Assert.Equal(inLine, a.slideline.Contains(first));
         Assert.Equal(after, first.rage);
         Assert.Equal(after < rage, a.armrots[0] != Vector3.zero);
+    }
+
+    [Fact]
+    public void Sightling_PassesOverATargetInTheSlideLine()
+    {
+        GameScene.Load(1);
+        var a = Authority(75, out _);
+        var chaser = Sightling(a, new Vector3(10, 0.5f, 80), 75);
+        var queued = Sightling(a, new Vector3(10, 0.5f, 88), 75);
+        var other = Sightling(a, new Vector3(30, 0.5f, 80), 75);
+        Engine.Frame(1);
+        (a.slideline, a.slidebuffer) = (new List<Sightling> { queued }, 50);
+        Engine.Frame(2);
+        Assert.Same(other.transform, chaser.target);
+        Assert.True(Vector3.Distance(Vector3.right, chaser.velocity) < 0.1f);
     }
 
     static chillman Chillman(PreLoader p, Vector3 at)
