@@ -64,6 +64,8 @@ public class PlayerController : Being
 
         if (isPause)
         {
+            // A paused player eases to rest as with no move input.
+            velocity = Vector3.SmoothDamp(velocity, Vector3.zero, ref vel, 0.1f);
             return;
         }
 

@@ -58,6 +58,7 @@ public class PlayerTests
         Assert.Equal(CursorLockMode.None, Cursor.lockState);
         Assert.True(scene.preloader.ptButton.gameObject.activeSelf);
         Assert.Equal(yaw, player.transform.eulerAngles.y);
+        Assert.True(player.velocity.magnitude < 0.5f);
 
         Scene.Press(player, "pause", 0);
         Engine.Frame(1);
