@@ -78,6 +78,16 @@ public class CreatureTests
     static void Expect(PlayerController player, string combo) =>
         (player.d.conditionlist, player.d.counts) = (new List<string> { combo }, new List<int> { 2 });
 
+    // Knocked over, it lies for its 5 s wait and then stands up again.
+    static void GetsBackUp(Rigidbody rb)
+    {
+        rb.freezeRotation = false;
+        Engine.Frame(240);
+        Assert.False(rb.freezeRotation);
+        Engine.Frame(20);
+        Assert.True(rb.freezeRotation);
+    }
+
     static bool Towards(Vector3 direction, Vector3 from, Vector3 to) =>
         Vector3.Distance(direction.normalized, (to - from).normalized) < 0.2f;
 
@@ -100,11 +110,7 @@ public class CreatureTests
         Assert.True(r.anim.GetBool("Throw"));
         Assert.Same(player.aim, r.thrower.curbullet.target);
 
-        r.rb.freezeRotation = false;
-        Engine.Frame(240);
-        Assert.False(r.rb.freezeRotation);
-        Engine.Frame(20);
-        Assert.True(r.rb.freezeRotation);
+        GetsBackUp(r.rb);
 
         var arm = r.arms[0].position;
         player.transform.position = arm + (arm - r.transform.position).normalized * 0.9f;
@@ -145,11 +151,7 @@ public class CreatureTests
         for (int i = 0; i < 300 && !g.firerate.curbullet; i++) Engine.Frame(1);
         Assert.Same(player.aim, g.firerate.curbullet.target);
 
-        g.rb.freezeRotation = false;
-        Engine.Frame(240);
-        Assert.False(g.rb.freezeRotation);
-        Engine.Frame(20);
-        Assert.True(g.rb.freezeRotation);
+        GetsBackUp(g.rb);
 
         g.health = -5;
         Engine.Frame(1);
