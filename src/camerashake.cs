@@ -20,8 +20,8 @@ public class camerashake : MonoBehaviour
         float rx = Mathf.Sin(Time.time * rspeed) * rmag + originalrot.x;
         float ry = Mathf.Cos(Time.time * rspeed / 2) * rmag + originalrot.y;
 
-        // originalrot is overwritten every step from quaternion components, not angles.
-        originalrot = new Vector3(transform.rotation.x-rx,transform.rotation.y-ry,transform.rotation.z);
+        // The rotation sways about originalrot, in degrees, the same way.
+        transform.localEulerAngles = new Vector3(rx,ry,originalrot.z);
         transform.localPosition = new Vector3(ix,iy,originalpos.z);
     }
 

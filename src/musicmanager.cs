@@ -57,14 +57,13 @@ public class MusicManager : MonoBehaviour
                 if(songs[songint].song.volume <1){
                     songs[songint].song.volume += Time.deltaTime;
                 }
-                // These fades need a fightsong on the current song; Start handles a missing one
-                // but Update does not.
-                if(songs[songint].fightsong.volume >0f){
+                // A song with no fight track, which Start allows, fades its calm track alone.
+                if(songs[songint].fightsong != null && songs[songint].fightsong.volume >0f){
                 songs[songint].fightsong.volume -= Time.deltaTime;
                 }
             }
             else{
-                if(songs[songint].fightsong.volume <1){
+                if(songs[songint].fightsong != null && songs[songint].fightsong.volume <1){
                     songs[songint].fightsong.volume += Time.deltaTime;
                 }
                 if(songs[songint].song.volume >0f){
@@ -77,10 +76,11 @@ public class MusicManager : MonoBehaviour
             if(i != songint)
             {
                 // Every other song fades out; volume may dip slightly below zero before it stops.
-                if(songs[i].song.volume >0f || songs[i].fightsong.volume >0f)
+                if(songs[i].song.volume >0f || songs[i].fightsong != null && songs[i].fightsong.volume >0f)
                 {
                 songs[i].song.volume -= Time.deltaTime;
-                songs[i].fightsong.volume -= Time.deltaTime;
+                if (songs[i].fightsong != null)
+                {songs[i].fightsong.volume -= Time.deltaTime;}
                 }
             }
         }

@@ -21,8 +21,8 @@ public class wakeup : MonoBehaviour
 
 		for(int i = 0; i < shit.Count; i++)
 		{
-			// Every descendant, inactive ones included, needs a Rigidbody, or this throws and
-			// later children stay asleep.
+			// Descendants without a Rigidbody, such as plain meshes, are passed over.
+			if (shit[i].GetComponent<Rigidbody>() != null)
 			shit[i].GetComponent<Rigidbody>().WakeUp();
 		}
     }     

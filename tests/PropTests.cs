@@ -48,10 +48,12 @@ public class PropTests
     public void MusicAndSounds_AreaSongFightOrCalmAndNamedSounds()
     {
         var scene = GameScene.Load(1);
+        var errors = Scene.Errors();
         var (m, player) = (scene.music, scene.players[0]);
         Engine.Frame(60);
         Assert.All(m.songs, s => Assert.True(s.song.isPlaying && s.fightsong.isPlaying));
         Assert.Equal(0f, m.songs[0].song.volume, 1);
+        m.songs[3].fightsong = null;
 
         player.statechase = true;
         player.transform.position = V(150, 1, 0);
@@ -66,6 +68,13 @@ public class PropTests
         scene.audio.Play("shoot");
         Assert.InRange(shoot.source.pitch, 0.8f, 1.2f);
         Assert.NotEqual(1f, shoot.source.pitch);
+
+        // An area song with no fight track crossfades its calm track alone.
+        m.songs[1].fightsong = null;
+        (m.overRide, m.songint, player.statechase) = (true, 1, false);
+        Engine.Frame(60);
+        Assert.Equal(0f, m.songs[1].song.volume, 1);
+        Assert.Empty(errors.ToString());
     }
 
     [Fact]
@@ -243,12 +252,14 @@ public class PropTests
         tail.markahead = lead;
         var cam = Add<camerashake>("shaker");
         (cam.mag, cam.speed, cam.originalpos) = (0.5f, 2, V(0, 1, 0));
+        (cam.rmag, cam.rspeed, cam.originalrot) = (4, 2, V(10, 0, 0));
         Wake(aimer, front, lead, tail, cam);
         Engine.Frame(10);
         Assert.True(Near(V(1, 0, 1).normalized, aimer.transform.up));
         Assert.True(Near(player.transform.position + V(0, 0.7f, 0), front.transform.position));
         Assert.True(Near(player.cam.transform.forward * 0.02f, player.cam.GetComponent<wherewelooking>().fly, 1e-5f));
         Assert.Equal(Mathf.Sin(Time.time * 2) * 0.5f, cam.transform.localPosition.x, 4);
+        Assert.Equal(Mathf.Sin(Time.time * 2) * 4 + 10, cam.transform.localEulerAngles.x, 2);
 
         lead.transform.position = V(5, 1, 30);
         Scene.Press(player, "move", 0, 1);
@@ -283,6 +294,7 @@ public class PropTests
         Assert.True(near.transform.parent == null && far.transform.parent == group);
 
         var bodies = Add<wakeup>("bodies");
+        GameScene.Make("mesh", bodies.transform);
         GameScene.Make("body", bodies.transform).AddComponent<Rigidbody>().gameObject.SetActive(false);
         Wake(bodies);
 
