@@ -19,8 +19,9 @@ public class AudioManager : MonoBehaviour
   }
   public void Play(string name)
   {
-    // Array.Find yields null when no name matches, and the next line would then throw.
+    // Array.Find yields null when no name matches, and then nothing plays.
     Sound s = Array.Find(sounds, sound => sound.name == name);//Finds sound with string name
+    if (s == null) return;
     if (s.randomizepitch == false) { 
     s.source.pitch = s.pitch;//Sets pitch
     }

@@ -517,6 +517,8 @@ public class Dmanager : MonoBehaviour
                     speaker.clip = sounds[1];
                     speaker.Play();
                     particulates.Emit(100);
+                    // The next condition has moved into index i, so it is checked next.
+                    i--;
                 }
 
             }

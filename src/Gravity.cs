@@ -154,7 +154,7 @@ private void Update()
                 Vector3[] vertices = filter.sharedMesh.vertices;
                 float[] radius = new float[filter.sharedMesh.vertexCount / frequency];
                 Vector3[] origins = new Vector3[filter.sharedMesh.vertexCount / frequency];
-                
+                int count = 0, bigcount = 0;
                 for(int x = 0; x < filter.sharedMesh.vertexCount; x++)
                 {
                     

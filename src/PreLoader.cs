@@ -205,7 +205,7 @@ public class PreLoader : MonoBehaviour
             // Destroyed objects compare as false and are dropped from the list here.
             if (!curgame[i])
             {
-                curgame.RemoveAt(i);
+                curgame.RemoveAt(i--);
                 continue;
             }
 
@@ -276,13 +276,13 @@ public class PreLoader : MonoBehaviour
     public LayerMask playerMask;
 
     /// <summary>
-    /// Adds t to the party at index by building a new array, then plays the recruit effect and
-    /// sound for that player.
+    /// Adds t, unless it is already there, to the party at index by building a new array, then
+    /// plays the recruit effect and sound for that player.
     /// </summary>
     public void AddToParty(Transform t, int index)
     {
         List<Transform> party = parties[index].ToList();
-        party.Add(t);
+        if (!party.Contains(t)) party.Add(t);
         parties[index] = party.ToArray();
         particles[index].GetComponent<ParticleSystemRenderer>().material = matcat[4];
         particles[index].Play();

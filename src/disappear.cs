@@ -16,7 +16,7 @@ public class disappear : MonoBehaviour
         Texture newlist = list[choice];
         // This sets the material shared by images that use it, not a per-image copy.
         img.material.SetTexture ("_BaseMap", newlist);
-        img.material.SetTexture ("Emission", newlist);
+        img.material.SetTexture ("_EmissionMap", newlist);
         yield return new WaitForSeconds(1);
         img.enabled = false;
     }

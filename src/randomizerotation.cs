@@ -11,9 +11,8 @@ public class randomizerotation : MonoBehaviour
     public Vector3 offset; // slight adjustment
     private void Awake()
     {
-        Quaternion ogrot = transform.localRotation;
-        // Adds raw quaternion components to the offsets, not Euler angles, and randomizes yaw from
-        // 0 to 359.
+        Vector3 ogrot = transform.localEulerAngles;
+        // Adds the offsets to the original pitch and roll, and randomizes yaw from 0 to 359.
         GetComponent<Transform>().localRotation = Quaternion.Euler(ogrot.x + offset.x, Random.Range(0, 360), ogrot.z + offset.y);
     }
 }
