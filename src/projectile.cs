@@ -74,16 +74,17 @@ public class Projectile : MonoBehaviour
                 if (dist < ttarg)
                 {
                     ttarg = dist;
-                    var t = go.transform;
+                    target = go.transform;
                 }
             }
-            // Turns toward the assigned target, not toward the closest enemy measured above.
+            // Turns toward the closest enemy, which becomes the target.
             transform.LookAt(target, Vector3.forward);
         }
         else if (selfstart)
         {
-            // Runs every frame while selfstart is set, so a new Shoot coroutine starts each frame.
+            // Fires once more at the current target; selfstart is cleared so it does not repeat.
             StartCoroutine(Shoot(transform, target));
+            selfstart = false;
         }
     }
 

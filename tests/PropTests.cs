@@ -160,6 +160,17 @@ public class PropTests
         Engine.Frame(20);
         Assert.Empty(GameObject.FindGameObjectsWithTag("shot"));
 
+        // selfstart fires once more; lookclosest turns to the nearest enemy.
+        var (again, closest) = (Add<Projectile>("again", V(50, 5, 0)), Add<Projectile>("closest", V(50, 5, 20)));
+        foreach (var shot in new[] { again, closest })
+            (shot.rb, shot.target, shot.speed, shot.decay) = (shot.gameObject.AddComponent<Rigidbody>(), pr.target, 100, 100);
+        (again.selfstart, closest.lookclosest, closest.speed) = (true, true, 0);
+        GameScene.Make("enemy", null, V(50, 5, 22)).tag = "enemy";
+        Wake(again, closest);
+        Engine.Frame(10);
+        Assert.True(Near(V(4, 0, 0), again.rb.velocity));
+        Assert.True(Near(Vector3.forward, closest.transform.forward));
+
         var crate = Add<SphereCollider>("crate", V(-48.5f, 0.5f, 0)).gameObject.AddComponent<Rigidbody>();
         Wake(crate);
         var bullet = Object.Instantiate(p.lightbullet, V(-50, 2, 0), Quaternion.identity);
