@@ -285,9 +285,8 @@ public class GunController : Being
         
         if(target)
         {
-            // Relative force from target to self, applied in local space; speed is set to 0 once
-            // it joins a party.
-            rb.AddRelativeForce((transform.position-target.position).normalized * speed);
+            // Force from target to self, in world space; speed is set to 0 once it joins a party.
+            rb.AddForce((transform.position-target.position).normalized * speed);
             arm.rotation = Quaternion.Lerp(arm.rotation,Quaternion.Euler(p.LookAt(target.position,arm.position,new Vector3(0,-90,-90))),Time.deltaTime*10);
         }
         else

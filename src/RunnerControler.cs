@@ -207,10 +207,11 @@ public class RunnerControler : Being
 
     IEnumerator FootStep()
     {
-        // Stops for good the first time the runner is flung or airborne; it is started only in
-        // Start.
-        while (rb.freezeRotation && isGrounded)
+        // Steps only while upright on the ground; it is started only in Start, so it runs on
+        // while the runner is flung or airborne.
+        while (true)
         {
+            if (rb.freezeRotation && isGrounded)
             footstep.Play();
             // The step interval shrinks with speed. Above 6 units per second it goes to 0 or
             // below, which means every frame.

@@ -28,7 +28,6 @@ public class CreatureTests
         (r.rb, r.hitsound, r.deathsound, r.footstep) = (rb, Audio(go), Audio(go), Audio(go));
         (r.anim, r.runspeed, r.groundCheck, r.groundDistance) = (go.AddComponent<Animator>(), 200, check, 0.4f);
         r.groundMask = 1 << GameScene.GroundLayer;
-        r.isGrounded = true;
         r.thrower = Part(go, "thrower", Vector3.up).AddComponent<Thrower>();
         r.thrower.run = r;
         var larm = Part(go, "larm", new Vector3(-1.2f, 0.5f, 0)).AddComponent<Larm>();
@@ -144,6 +143,7 @@ public class CreatureTests
         Engine.Frame(50);
         var facing = scene.preloader.LookAt(player.aim.position, g.transform.position, new Vector3(0, 90, 0)).y;
         Assert.InRange(g.transform.eulerAngles.y, facing - 5, facing + 5);
+        Assert.Equal(0f, g.rb.velocity.x, 2); // backs straight away from the player, turned as it is
         var step = g.feet[3].localEulerAngles;
         Engine.Frame(10);
         Assert.NotEqual(step, g.feet[3].localEulerAngles);
@@ -295,8 +295,14 @@ public class CreatureTests
         var scene = GameScene.Load(1);
         var errors = Scene.Errors();
         var r = Runner(new Vector3(80, 1, 0), scene.players[0].gameObject);
-        Engine.Frame(5);
+        Engine.Frame(15);
         Assert.True(r.footstep.isPlaying);
+        r.rb.freezeRotation = false;
+        Engine.Frame(15);
+        r.rb.freezeRotation = true;
+        r.footstep.Stop();
+        Engine.Frame(15);
+        Assert.True(r.footstep.isPlaying); // steps again once back up on the ground
         Engine.Frame(95);
         Assert.Null(r.target);
         Assert.Empty(errors.ToString());
