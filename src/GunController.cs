@@ -165,7 +165,7 @@ public class GunController : Being
                 // by its index.
                 feet[i].localEulerAngles = ogfeet[i] + 15 * Mathf.Sin((off - i*15) * rb.velocity.magnitude/animspeed) * Vector3.forward;
             }
-            else if((i+1)==0)
+            else if((i+1)%2==0)
             {
                 feet[i].localEulerAngles = ogfeet[i] + 30 * Mathf.Sin(off * rb.velocity.magnitude/animspeed) * Vector3.right;
             }
@@ -217,8 +217,8 @@ public class GunController : Being
         {
 
             // A killing blow from a player triggers the SMACK effect and credits the kill combo to
-            // that player's index.
-            if (p.players.Any(play => play.gameObject == col.gameObject))
+            // that player's index, once: alive is cleared on the next Update.
+            if (alive && p.players.Any(play => play.gameObject == col.gameObject))
             {
                 int i = Array.FindIndex(p.players, play => play.gameObject == col.gameObject);
                 StartCoroutine(p.SMACK(i));
@@ -236,7 +236,7 @@ public class GunController : Being
         blood = p.blood;
         seeya = p.seeya;
         // Copies the material so tinting this enemy does not change every renderer sharing it.
-        rend.materials[0] = Instantiate(rend.materials[0]);
+        rend.material = Instantiate(rend.materials[0]);
         p.AddInterest(this.gameObject.transform);
         // Stores the rest angles that feetAnim oscillates around.
         ogfeet = new Vector3[feet.Length];

@@ -79,12 +79,14 @@ public class LChildController : Being
         
         if(health<=0)
         {
-            if (p.players.Any(play => play.gameObject == col.gameObject))
+            // The kill is credited once, to the player whose blow ended it.
+            if (alive && p.players.Any(play => play.gameObject == col.gameObject))
             {
                 int i = Array.FindIndex(p.players, play => play.gameObject == col.gameObject);
                 StartCoroutine(p.SMACK(i));
                 p.players[i].d.SetCombo("kill " + id);
             }
+            alive = false;
             // When the killing collision is with another Being, the last hitter gets a reflect
             // combo naming it.
             Being be = col.gameObject.GetComponent<Being>();

@@ -121,7 +121,7 @@ public class LostInnocence : Boss
 
                 p.music.overRide = true;
                 p.music.songint = 2;
-                hell.SetFloat("fogIntensity", (p.players[0].transform.position + transform.position).magnitude - 250);
+                hell.SetFloat("fogIntensity", (p.players[0].transform.position - transform.position).magnitude - 250);
                 if (!target)
                 {
                     attackBuffer = 105;

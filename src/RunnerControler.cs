@@ -88,8 +88,9 @@ public class RunnerControler : Being
 
         if (health <= 0)
         {
-            // A killing blow from a player credits that player with a SMACK and a "kill" combo.
-            if (p.players.Any(play => play.gameObject == col.gameObject))
+            // A killing blow from a player credits that player with a SMACK and a "kill" combo,
+            // once: alive is cleared on the next Update.
+            if (alive && p.players.Any(play => play.gameObject == col.gameObject))
             {
                 var qq = System.Array.FindIndex(p.players, play => play.gameObject == col.gameObject);
                 StartCoroutine(p.SMACK(qq)); 

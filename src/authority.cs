@@ -67,7 +67,7 @@ public class authority : MonoBehaviour
         }
 
         for (int i = 0; i < arms.Length; i++) {
-            arms[i].eulerAngles = Vector3.Lerp(arms[i].eulerAngles, armrots[i], Time.deltaTime);
+            arms[i].rotation = Quaternion.Lerp(arms[i].rotation, Quaternion.Euler(armrots[i]), Time.deltaTime);
         }
 
         // The head of slideline is pushed along slideStart for as long as slidebuffer lasts.

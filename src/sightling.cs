@@ -47,7 +47,7 @@ public class Sightling : Being
         br.material.SetColor("_MainColor",
             Vector4.Lerp(
                 new Vector4(brow.x, brow.y, brow.z,brow.w),
-                new Vector4(Color.gray.r, Color.gray.g, Color.gray.b,Color.gray.a),UnityEngine.Random.Range(0,10)/ 7));
+                new Vector4(Color.gray.r, Color.gray.g, Color.gray.b,Color.gray.a),UnityEngine.Random.Range(0,10)/ 7f));
         p.AddInterest(transform);
     }
 
@@ -63,6 +63,7 @@ public class Sightling : Being
         if (!a)
         {
             Object.Destroy(gameObject);
+            return;
         }
         isGrounded = Physics.CheckSphere(transform.position - Vector3.up * groundDist, groundRadius, p.groundMask);
         // A probe ahead along the movement direction; when it and the ground check both touch
@@ -225,8 +226,8 @@ public class Sightling : Being
 
         for (int i = 0; i < animparts.Length; i++)
         {
-            // i + 1 is never 0, so every part uses the phase-shifted swing.
-            if (i + 1 == 0)
+            // Every other part swings out of phase with its neighbours.
+            if ((i + 1) % 2 == 0)
             {
                 animparts[i].localEulerAngles = ogrot[i] + 90 * Mathf.Sin(Time.time * rb.velocity.magnitude) * Vector3.up / 10;
             }
