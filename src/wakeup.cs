@@ -22,8 +22,9 @@ public class wakeup : MonoBehaviour
 		for(int i = 0; i < shit.Count; i++)
 		{
 			// Descendants without a Rigidbody, such as plain meshes, are passed over.
-			if (shit[i].GetComponent<Rigidbody>() != null)
-			shit[i].GetComponent<Rigidbody>().WakeUp();
+			Rigidbody rb = shit[i].GetComponent<Rigidbody>();
+			if (rb != null)
+			rb.WakeUp();
 		}
     }     
 }
