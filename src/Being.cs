@@ -32,12 +32,12 @@ public class Being : MonoBehaviour
 
     public bool isGrounded;
 
-    public void BeanAwake() {
+    public void BeingAwake() {
         p = GameObject.Find("Preloader").GetComponent<PreLoader>();
        p.AddInterest(transform);
     }
 
-    public void BeanUpdate() {
+    public void BeingUpdate() {
         if (!isGrounded) {
             airtime += Time.deltaTime;
         }
@@ -61,11 +61,11 @@ public class Being : MonoBehaviour
         for (int i = 0; i < origins.Count; i++) {
             if (i >= origins.Count || i < 0) {
                 Debug.Log("No origin?");
-                return new Vector3(0,1,0);
+                return Vector3.up;
             }
              if (i >= multiplier.Count || i < 0) {
                 Debug.Log("No multiplier?");
-                return new Vector3(0,1,0);
+                return Vector3.up;
             }
 
              // Adds a push away from each origin, weighted by multiplier[i] and by the length of
@@ -74,7 +74,7 @@ public class Being : MonoBehaviour
        }
 
        // Averaging keeps fixedDir's share falling as more origins are added.
-       gravityDirection /= (float)origins.Count;
+       gravityDirection /= origins.Count;
 
     }
 

@@ -102,7 +102,7 @@ public class LChildController : Being
 
     void Start()
     {
-        BeanAwake();
+        BeingAwake();
         aim = GameObject.Find("aiminfront").GetComponent<Transform>();
         attackcol = p.poisonspit.GetComponent<Projectile>();
         facemat.materials[0] = Instantiate(facemat.materials[0]);

@@ -46,7 +46,7 @@ public class PlayerController : Being
     void Update()
     {
         isGrounded = Physics.CheckSphere(groundCheck.position, groundDistance, p.groundMask);
-        BeanUpdate();
+        BeingUpdate();
 
         // A press toggles the pause once; holding it does nothing more.
         bool pause = pI.actions["pause"].ReadValue<float>() > 0.5f;

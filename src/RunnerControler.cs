@@ -50,11 +50,11 @@ public class RunnerControler : Being
     public Quaternion rot;
     
     /// <summary>
-    /// BeanAwake must run before Start, because Start reads p.
+    /// BeingAwake must run before Start, because Start reads p.
     /// </summary>
     public void Awake()
     {
-        BeanAwake();
+        BeingAwake();
     }
     void Start()
     {
