@@ -255,13 +255,13 @@ public class PreLoader : MonoBehaviour
                 90f - Mathf.Sin(Time.time * 3f) / 5f * Dot(players[i].velocity, players[i].transform.forward) +
                 players[i].slidetime + Mathf.Sin(Time.time - 5f) * 5f,
                 -Mathf.Sin(Time.time) * Dot(players[i].velocity, players[i].transform.right) / 5f, 180f);
-            // A player shows only one line at a time; splayouttext clears istalking once that line
+            // A player shows only one line at a time; PlayOutText clears istalking once that line
             // is done.
             if (players[i].textqueue.Count > 0 && !players[i].istalking)
             {
                 Debug.Log(players[i].textqueue[0]);
                 players[i].istalking = true;
-                StartCoroutine(splayouttext(players[i], players[i].textqueue[0]));
+                StartCoroutine(PlayOutText(players[i], players[i].textqueue[0]));
                 players[i].textqueue.Remove(
                     players[i].textqueue[0]);
             }
@@ -319,7 +319,7 @@ public class PreLoader : MonoBehaviour
             if (players[i].pI.actions["interact"].ReadValue<float>() > 0.1f && !players[i].istalking &&
                 Vector3.Distance(players[i].transform.position, t.position) < 5f)
             {
-                var list = new List<string>();
+                var subjectlist = new List<string>();
                 // A preferred word is kept only if it appears inside some entry of the matching
                 // word list. It is added once for every entry that contains it, so such words are
                 // more likely to be picked.
@@ -327,48 +327,48 @@ public class PreLoader : MonoBehaviour
                     for (var j = 0; j < subject1.Length; j++)
                     for (var k = 0; k < preferredsubject1.Length; k++)
                         if (subject1[j].Contains(preferredsubject1[k]))
-                            list.Add(preferredsubject1[k]);
+                            subjectlist.Add(preferredsubject1[k]);
 
-                var list2 = new List<string>();
+                var verblist = new List<string>();
                 if (preferredverb1 != null)
                     for (var j = 0; j < verb1.Length; j++)
                     for (var k = 0; k < preferredverb1.Length; k++)
                         if (verb1[j].Contains(preferredverb1[k]))
-                            list2.Add(preferredverb1[k]);
+                            verblist.Add(preferredverb1[k]);
 
-                var list3 = new List<string>();
+                var finisherlist = new List<string>();
                 if (preferredfinisher1 != null)
                     for (var j = 0; j < finisher1.Length; j++)
                     for (var k = 0; k < preferredfinisher1.Length; k++)
                         if (finisher1[j].Contains(preferredfinisher1[k]))
-                            list3.Add(preferredfinisher1[k]);
+                            finisherlist.Add(preferredfinisher1[k]);
 
-                var list4 = new List<string>();
+                var namelist = new List<string>();
                 if (preferrednames != null)
                     for (var j = 0; j < names.Length; j++)
                     for (var k = 0; k < preferrednames.Length; k++)
                         if (names[j].Contains(preferrednames[k]))
-                            list4.Add(preferrednames[k]);
+                            namelist.Add(preferrednames[k]);
 
 
                 // When nothing preferred is left, the full word list is used, so the picks below
                 // never come from an empty list.
-                if (list.Count == 0) list = subject1.ToList();
+                if (subjectlist.Count == 0) subjectlist = subject1.ToList();
 
-                if (list2.Count == 0) list2 = verb1.ToList();
+                if (verblist.Count == 0) verblist = verb1.ToList();
 
-                if (list3.Count == 0) list3 = finisher1.ToList();
+                if (finisherlist.Count == 0) finisherlist = finisher1.ToList();
 
-                if (list4.Count == 0) list4 = names.ToList();
+                if (namelist.Count == 0) namelist = names.ToList();
 
                 Debug.Log(finisher1.Length);
-                int a = Random.Range(0, list.Count);
-                int b = Random.Range(0, list2.Count);
-                int c = Random.Range(0, list3.Count);
-                int d = Random.Range(0, list4.Count);
+                int a = Random.Range(0, subjectlist.Count);
+                int b = Random.Range(0, verblist.Count);
+                int c = Random.Range(0, finisherlist.Count);
+                int d = Random.Range(0, namelist.Count);
                 // Every "%" in the message is replaced by the chosen name. For example, "%" +
                 // "will be" + "chum" with the name "duke" becomes "duke / will be / chum".
-                var text = (list[a] + "\n  " + list2[b] + "\n     " + list3[c]).Replace("%", list4[d]);
+                var text = (subjectlist[a] + "\n  " + verblist[b] + "\n     " + finisherlist[c]).Replace("%", namelist[d]);
                 var isfriend = false;
                 var toadd = new[] { "friend", "chum", "partner", "party", "member" };
                 var exception = new[] { "n't", "not", "laughs" };
@@ -406,21 +406,21 @@ public class PreLoader : MonoBehaviour
                 Vector3.Distance(players[i].transform.position, t.position) < 5f)
             {
 
-                var list4 = new List<string>();
+                var namelist = new List<string>();
                 if (preferrednames != null)
-                    list4 = preferrednames.ToList();
+                    namelist = preferrednames.ToList();
 
 
                 Debug.Log(finisher1.Length);
                
 
-                if (list4.Count == 0) list4 = names.ToList();
+                if (namelist.Count == 0) namelist = names.ToList();
 
                 int a = Random.Range(0, subjects.Length);
                 int b = Random.Range(0, verbs.Length);
                 int c = Random.Range(0, finishers.Length);
-                int d = Random.Range(0, list4.Count);
-                var text = (subjects[a] + "\n  " + verbs[b] + "\n     " + finishers[c]).Replace("%", list4[d]);
+                int d = Random.Range(0, namelist.Count);
+                var text = (subjects[a] + "\n  " + verbs[b] + "\n     " + finishers[c]).Replace("%", namelist[d]);
                 var isfriend = false;
                 var toadd = new[]
                 {
@@ -464,15 +464,15 @@ public class PreLoader : MonoBehaviour
                 Vector3.Distance(players[i].transform.position, t.position) < range)
             {
 
-                var list4 = new List<string>();
+                var namelist = new List<string>();
                 if (preferrednames != null)
-                    list4 = preferrednames.ToList();
+                    namelist = preferrednames.ToList();
 
 
                 Debug.Log(finisher1.Length);
                
 
-                if (list4.Count == 0) list4 = names.ToList();
+                if (namelist.Count == 0) namelist = names.ToList();
 
                
                
@@ -523,12 +523,10 @@ public class PreLoader : MonoBehaviour
                 // the object itself through its own transform.
                 FindAllParents(curgame[i].transform);
                 List<Transform> children = FindAllChildren(curgame[i].transform);
-                List<Transform> forremoval = new List<Transform>();
-                forremoval.AddRange(children);
-                for (int j = 0; j < forremoval.Count; j++) 
+                for (int j = 0; j < children.Count; j++) 
                     {
-                    if (forremoval[j].gameObject)
-                    Destroy(forremoval[j].gameObject);
+                    if (children[j].gameObject)
+                    Destroy(children[j].gameObject);
                 }
                 Destroy(curgame[i]);
             }
@@ -637,7 +635,7 @@ public class PreLoader : MonoBehaviour
     /// one second. It then waits for interact to be held past 0.4, plus 0.25 s, so one press does
     /// not also skip the next line.
     /// </summary>
-    IEnumerator splayouttext(PlayerController player, String words)
+    IEnumerator PlayOutText(PlayerController player, String words)
     {
         player.istalking = true;
         player.d.console.text = "";
@@ -664,8 +662,7 @@ public class PreLoader : MonoBehaviour
         bool speedparry = true)
     {
         float dam = 0;
-        Vector3 velocity = rb.velocity;
-        float spd = velocity.magnitude;
+        float spd = rb.velocity.magnitude;
         if (!priorities.Any(pri => Vector3.Distance(pri.position, rb.position) < 100f)) return 0;
         if (col.gameObject.tag is "player" && rb.freezeRotation)
         {
@@ -684,7 +681,7 @@ public class PreLoader : MonoBehaviour
                 // Knocks the player 10 units per second away from rb, plus an upward push of
                 // relative speed / 30. For example, a relative speed of 30 gives 1 upward.
                 player.velocity = (player.transform.position - rb.transform.position).normalized * 10 +
-                                  new Vector3(0, 1f, 0) * playerspeed / 30;
+                                  Vector3.up * playerspeed / 30;
                 player.punch = false;
                 player.airtime = 0;
             }
@@ -739,12 +736,11 @@ public class PreLoader : MonoBehaviour
         if (col.gameObject.tag is "player")
         {
             PlayerController player = col.gameObject.GetComponent<PlayerController>();
-            Vector3 vel = player.velocity - rb.velocity;
-            velocity = vel;
+            velocity = player.velocity - rb.velocity;
             player.velocity = Vector3.zero;
 
             player.velocity = (player.transform.position - rb.transform.position).normalized * 10 +
-                              new Vector3(0, 1f, 0) * vel.magnitude / 30;
+                              Vector3.up * velocity.magnitude / 30;
             player.punch = false;
         }
 
