@@ -70,9 +70,9 @@ public class Dmanager : MonoBehaviour
         // generated conditions can name another player.
         if(p.players.Length != 1)
         {
-            var tgets = targets.ToList();
-            tgets.Add("player");
-            targets = tgets.ToArray();
+            var targetlist = targets.ToList();
+            targetlist.Add("player");
+            targets = targetlist.ToArray();
         }
     }
 
@@ -255,7 +255,7 @@ public class Dmanager : MonoBehaviour
             // The challenge clock runs at twice real time, so a timer of 60 lasts 30 seconds.
             challengetime -= Time.deltaTime * 2;
             // The challenge is lost when time runs out or every player is at zero health.
-            if(challengetime < 0 || p.players.All(p => p.health <= 0))
+            if(challengetime < 0 || p.players.All(player => player.health <= 0))
             {
                 EndChallenge(false, null);
             }
@@ -430,17 +430,16 @@ public class Dmanager : MonoBehaviour
     public void ResetCombos()
     {
         // The upper bound is exclusive for ints, so this always gives 1 condition.
-        int dnum = Random.Range(1, 2);
-        for(int i = 0; i < dnum; i++)
+        int conditioncount = Random.Range(1, 2);
+        for(int i = 0; i < conditioncount; i++)
         {
-            var cou = 1;
-            counts.Add(cou);
-            var str2 = conditions[Random.Range(0, conditions.Length)] + " " + targets[Random.Range(0, targets.Length)];
-            if(str2.Contains("hit hutperson"))
+            counts.Add(1);
+            var condition = conditions[Random.Range(0, conditions.Length)] + " " + targets[Random.Range(0, targets.Length)];
+            if(condition.Contains("hit hutperson"))
             {
-                str2 = str2.Replace("hutperson", "GUN");
+                condition = condition.Replace("hutperson", "GUN");
             }
-            conditionlist.Add(str2);
+            conditionlist.Add(condition);
             speaker.clip = sounds[2];
             
             if(givehealth == true)
