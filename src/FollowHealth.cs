@@ -17,9 +17,9 @@ public class FollowHealth : MonoBehaviour
     }
     void Update()
     {
-        float heal = being.health / maxhealth;
+        float healthfraction = being.health / maxhealth;
 
         // Only z shrinks, clamped to 0..1, and eases there at about ten times per second.
-        transform.localScale = Vector3.Lerp(transform.localScale, new Vector3(1, 1, (Mathf.Clamp(heal, 0f, 1f))), Time.deltaTime * 10);
+        transform.localScale = Vector3.Lerp(transform.localScale, new Vector3(1, 1, (Mathf.Clamp(healthfraction, 0f, 1f))), Time.deltaTime * 10);
     }
 }

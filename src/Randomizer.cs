@@ -43,10 +43,10 @@ public class Randomizer : MonoBehaviour
                 Vector3[] normals = filter.sharedMesh.normals;
                 // Picks a random vertex. An empty mesh gives an index of 0 into an empty array and
                 // throws.
-                var rr = UnityEngine.Random.Range(0, vertices.Length);
+                var vertexindex = UnityEngine.Random.Range(0, vertices.Length);
                 // The vertex is pushed out along its normal by normalweight, then moved into world
                 // space.
-                spawnPos = filter.gameObject.transform.TransformPoint(vertices[rr] + normals[rr] * normalweight);
+                spawnPos = filter.gameObject.transform.TransformPoint(vertices[vertexindex] + normals[vertexindex] * normalweight);
             }
             else
             {
@@ -57,10 +57,6 @@ public class Randomizer : MonoBehaviour
             if (!randomrot)
             {
                 newrot = Quaternion.Euler(itemToSpread.transform.rotation.eulerAngles + spawnPos);
-            }
-            else
-            {
-                var rr2 = itemToSpread.transform.rotation;
             }
             // Uses the prefab's own rotation; newrot and randomrot have no effect on the result.
             GameObject go = Instantiate(itemToSpread, spawnPos, itemToSpread.transform.rotation); // Make instantiations.

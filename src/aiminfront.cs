@@ -24,7 +24,7 @@ public class aiminfront : MonoBehaviour {
 
      void Start() {
          
-         StartCoroutine(Gotem());
+         StartCoroutine(TrackPrevious());
      }
 
      void Update() {
@@ -54,10 +54,10 @@ public class aiminfront : MonoBehaviour {
          }
      }
 
-     IEnumerator Gotem()
+     IEnumerator TrackPrevious()
     {
       while (ye == 10) { 
-        Previouser();
+        SavePrevious();
     transform.position = new Vector3(player.position.x, player.position.y + 0.7f, player.position.z);
     // The wait is three current-frame durations, so the sample period follows frame rate; the loop
     // runs while ye stays 10.
@@ -65,7 +65,7 @@ public class aiminfront : MonoBehaviour {
     }
     }
 
-    void Previouser() {
+    void SavePrevious() {
         previous.x = player.position.x;
         previous.y = player.position.y;
         previous.z = player.position.z;

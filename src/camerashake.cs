@@ -36,13 +36,13 @@ public class camerashake : MonoBehaviour
     /// </summary>
     public IEnumerator Shake (float duration, float magnitude)
     {
-        float elasped = 0.0f;
-        while (elasped < duration)
+        float elapsed = 0.0f;
+        while (elapsed < duration)
         {
             float x = Random.Range(-1f, 1f) * magnitude + originalpos.x;
             float y = Random.Range(-1f, 1f) * magnitude + originalpos.y;
             transform.localPosition = new Vector3(x,y, originalpos.z);
-            elasped += Time.deltaTime;
+            elapsed += Time.deltaTime;
             yield return null;
         }
         transform.localPosition = originalpos;

@@ -17,16 +17,14 @@ public class charmjar : MonoBehaviour
     void OnCollisionEnter(Collision col)
     {
 
-        float dmp = rb.velocity.magnitude;
-        Vector3 dir = col.gameObject.transform.position;
-        PlayerController p = playerscript;
+        float jarspeed = rb.velocity.magnitude;
         // Damage is the player's speed times the jar's speed; the multiplier is added afterwards.
-        float damage = (p.velocity.magnitude)*(dmp);
-        float af = damage + p.dmultiplier;
+        float damage = (playerscript.velocity.magnitude)*(jarspeed);
+        float af = damage + playerscript.dmultiplier;
 
         // A hit counts only if the player moves at 13 or more, the jar at 15 or more, or the total
         // reaches 10.
-        if (p.velocity.magnitude >= 13 || dmp >= 15 || af >= 10) {
+        if (playerscript.velocity.magnitude >= 13 || jarspeed >= 15 || af >= 10) {
 
         hittime = 0;
         health -= af;

@@ -32,16 +32,16 @@ public class detach : MonoBehaviour
         int itemIndexToSpawn = Random.Range(0, itemsToSpread.Length);
         // Items scatter on X and Z only; itemYSpread is not used here.
         Vector3 itemSpawnPosition = new Vector3(Random.Range(-itemXSpread, itemXSpread) + transform.position.x, transform.position.y, transform.position.z+ Random.Range(-itemZSpread, itemZSpread));
-        var ite = Instantiate(
+        var item = Instantiate(
             itemsToSpread[itemIndexToSpawn],
             itemSpawnPosition,
             Quaternion.Euler(-90f,0,0)
         );
         // The item and all its children join p.curgame.
-        p.curgame.Add(ite);
-        List<Transform> kidsinite = p.FindAllChildren(ite.transform);
-        for (int s = 0; s < kidsinite.Count; s++) {
-        p.curgame.Add(kidsinite[s].gameObject);
+        p.curgame.Add(item);
+        List<Transform> itemchildren = p.FindAllChildren(item.transform);
+        for (int s = 0; s < itemchildren.Count; s++) {
+        p.curgame.Add(itemchildren[s].gameObject);
         }
     }
 }

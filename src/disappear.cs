@@ -13,10 +13,10 @@ public class disappear : MonoBehaviour
         Image img = GetComponent<Image>();
         img.enabled = true;
         int choice = Random.Range(0, list.Length);
-        Texture newlist = list[choice];
+        Texture texture = list[choice];
         // This sets the material shared by images that use it, not a per-image copy.
-        img.material.SetTexture ("_BaseMap", newlist);
-        img.material.SetTexture ("_EmissionMap", newlist);
+        img.material.SetTexture ("_BaseMap", texture);
+        img.material.SetTexture ("_EmissionMap", texture);
         yield return new WaitForSeconds(1);
         img.enabled = false;
     }

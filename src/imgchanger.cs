@@ -33,9 +33,9 @@ public class imgchanger : MonoBehaviour
 			ind=0;
 			index=0;
 		}
-        Texture2D enext= nxt[index];
-		rend.material.SetTexture("_BaseMap",enext as Texture);
-        rend.material.SetTexture("_MainTex", enext as Texture);
-        rend.material.SetTexture("_EmissionMap", enext as Texture);
+        Texture2D frame= nxt[index];
+		rend.material.SetTexture("_BaseMap",frame);
+        rend.material.SetTexture("_MainTex", frame);
+        rend.material.SetTexture("_EmissionMap", frame);
 	}}
 }

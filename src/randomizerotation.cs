@@ -11,8 +11,8 @@ public class randomizerotation : MonoBehaviour
     public Vector3 offset; // slight adjustment
     private void Awake()
     {
-        Vector3 ogrot = transform.localEulerAngles;
+        Vector3 originalrot = transform.localEulerAngles;
         // Adds the offsets to the original pitch and roll, and randomizes yaw from 0 to 359.
-        GetComponent<Transform>().localRotation = Quaternion.Euler(ogrot.x + offset.x, Random.Range(0, 360), ogrot.z + offset.y);
+        transform.localRotation = Quaternion.Euler(originalrot.x + offset.x, Random.Range(0, 360), originalrot.z + offset.y);
     }
 }

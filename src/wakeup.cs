@@ -9,20 +9,20 @@ public class wakeup : MonoBehaviour
     }
     void Awake()
     {
-		List<GameObject> shit = new List<GameObject>();
+		List<GameObject> descendants = new List<GameObject>();
 		Transform[] allChildren = GetComponentsInChildren<Transform>(true);
 		foreach (Transform child in allChildren)
 		{
 			if (child != transform)
 			{
-				shit.Add(child.gameObject);
+				descendants.Add(child.gameObject);
 			}
 		}
 
-		for(int i = 0; i < shit.Count; i++)
+		for(int i = 0; i < descendants.Count; i++)
 		{
 			// Descendants without a Rigidbody, such as plain meshes, are passed over.
-			Rigidbody rb = shit[i].GetComponent<Rigidbody>();
+			Rigidbody rb = descendants[i].GetComponent<Rigidbody>();
 			if (rb != null)
 			rb.WakeUp();
 		}
