@@ -157,7 +157,7 @@ public class GunController : Being
                 // Indices 0 and 1 bob vertically by about 0.001 around 0.0035 and ease back to
                 // level rotation.
                 feet[i].localPosition = (Mathf.Sin(off * rb.velocity.magnitude/animspeed + i*45)/1000 + 0.0035f)*Vector3.up;
-                feet[i].rotation = Quaternion.Lerp(feet[i].rotation,Quaternion.Euler(new Vector3(0,0,0)),Time.deltaTime);
+                feet[i].rotation = Quaternion.Lerp(feet[i].rotation,Quaternion.identity,Time.deltaTime);
             }
             else if(i>5)
             {

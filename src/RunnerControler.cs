@@ -92,9 +92,9 @@ public class RunnerControler : Being
             // once: alive is cleared on the next Update.
             if (alive && p.players.Any(play => play.gameObject == col.gameObject))
             {
-                var qq = System.Array.FindIndex(p.players, play => play.gameObject == col.gameObject);
-                StartCoroutine(p.SMACK(qq)); 
-                p.players[qq].d.SetCombo("kill " + id);
+                var i = System.Array.FindIndex(p.players, play => play.gameObject == col.gameObject);
+                StartCoroutine(p.SMACK(i)); 
+                p.players[i].d.SetCombo("kill " + id);
             }
             // The velocity is stored so Death can fling the body the other way.
             lastVelocity = p.FindVelocity(col.gameObject, rb);
@@ -129,13 +129,10 @@ public class RunnerControler : Being
         else
         {
             // Dead bodies show a fixed pose: full speed, grounded, no throw or hit.
-            var vel = 10f;
-            bool attack = false;
-            bool grounded = true;
-            anim.SetFloat("Speed",vel);
-            anim.SetBool("Throw", attack);
-            anim.SetBool("IsGrounded", grounded);
-            anim.SetBool("Hit", attack);
+            anim.SetFloat("Speed",10f);
+            anim.SetBool("Throw", false);
+            anim.SetBool("IsGrounded", true);
+            anim.SetBool("Hit", false);
         }
         if (target)
         {
@@ -304,7 +301,7 @@ public class RunnerControler : Being
                         if (attack)
                         {
                             // Faces the target only while throwing.
-                            rot = Quaternion.Euler(p.LookAt(target.position, transform.position, new Vector3(0f, 0f, 0f)));
+                            rot = Quaternion.Euler(p.LookAt(target.position, transform.position, Vector3.zero));
                         }
                         else
                         {

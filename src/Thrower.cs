@@ -16,7 +16,7 @@ public class Thrower : MonoBehaviour
     {
         if (run.target && run.alive)
         {
-            lightbullet bullet = Instantiate(lightbullet, new Vector3(transform.position.x, transform.position.y, transform.position.z), transform.rotation);
+            lightbullet bullet = Instantiate(lightbullet, transform.position, transform.rotation);
             bullet.target = run.target;
             // Only the latest bullet is kept; earlier ones are no longer referenced here.
             curbullet = bullet;
