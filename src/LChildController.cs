@@ -103,7 +103,7 @@ public class LChildController : Being
     void Start()
     {
         BeingAwake();
-        aim = GameObject.Find("aiminfront").GetComponent<Transform>();
+        aim = GameObject.Find("aiminfront").transform;
         attackcol = p.poisonspit.GetComponent<Projectile>();
         facemat.materials[0] = Instantiate(facemat.materials[0]);
     }
@@ -139,8 +139,7 @@ public class LChildController : Being
             {   
                 if(Vector3.Distance(player.position,transform.position)>10)
                 {                           
-                    var oldPos = transform.position;
-                    transform.position -= (oldPos-player.position).normalized* 25 * Time.deltaTime;
+                    transform.position -= (transform.position-player.position).normalized* 25 * Time.deltaTime;
                 }
                 Debug.Log("chasing " + player.gameObject.name);
             }
@@ -181,19 +180,19 @@ public class LChildController : Being
             // aims at the boss or the nearest hall player, then falls into the shrinking stage.
             if(health > -10000)
             {
-                Transform targe = null;
+                Transform launchtarget = null;
                 transform.parent.parent.GetComponent<Being>().health = health;
                 if(p.hall.isboss)
                 {
-                    targe = p.hall.boss.transform;
+                    launchtarget = p.hall.boss.transform;
                 }
                 else
                 {
-                    targe = p.findClosest(transform,new Transform[0],p.hall.players.ToList());
+                    launchtarget = p.findClosest(transform,new Transform[0],p.hall.players.ToList());
                 }
                 gameObject.tag = "die33";
-                if(targe)
-                    AttackControl(targe);
+                if(launchtarget)
+                    AttackControl(launchtarget);
                 health = -10000;
                 return;
             }

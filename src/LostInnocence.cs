@@ -96,11 +96,11 @@ public class LostInnocence : Boss
         {
             // Damage is squared and divided by 5, then clamped to 0..5000.31; TakeDamage runs
             // twice, so any side effect it has happens twice per hit.
-            float i = Mathf.Clamp(p.TakeDamage(col.gameObject, rb, defense, 1100f, "hit boss", hitsound, false) * p.TakeDamage(col.gameObject, rb, defense, 1100f, "hit boss", hitsound, false)/5f, 0, 5000.31f);
-            health -= i;
+            float damage = Mathf.Clamp(p.TakeDamage(col.gameObject, rb, defense, 1100f, "hit boss", hitsound, false) * p.TakeDamage(col.gameObject, rb, defense, 1100f, "hit boss", hitsound, false)/5f, 0, 5000.31f);
+            health -= damage;
             // Only hits above 2 reset hittime, which then needs about 0.67 seconds (100 / 150 per
             // second) before the next hit counts.
-            if (i > 2)
+            if (damage > 2)
             {
                 hittime = 0;
             }
@@ -160,7 +160,7 @@ public class LostInnocence : Boss
             walksound.pitch = rb.velocity.magnitude / 12f;
 
             
-                isGrounded = Physics.CheckSphere(transform.position + new Vector3(0, -1, 0), 0.5f, p.groundMask); //simplification of when player "touches" the floor
+                isGrounded = Physics.CheckSphere(transform.position + Vector3.down, 0.5f, p.groundMask); //simplification of when player "touches" the floor
 
                 Attack();
 
@@ -314,14 +314,14 @@ public class LostInnocence : Boss
                     attackBuffer += Time.deltaTime * 300;
                 //shoot the arm
 
-                arm[0].eulerAngles = p.LookAt(target.position, arm[0].position, new Vector3(0, 0, 0));
+                arm[0].eulerAngles = p.LookAt(target.position, arm[0].position, Vector3.zero);
                 }
                 else
                 {
                 // Then throws the arm forward along the reversed wind-up direction.
                 arm[0].transform.position -= (armdir ) * speed/6 * Time.deltaTime;
 
-                arm[0].localEulerAngles = p.LookAt(target.position, lungePos, new Vector3(0, 0, 0)) + (Vector3.right) + (Vector3.up * Vector3.Distance(transform.position,arm[0].position)/ 15);
+                arm[0].localEulerAngles = p.LookAt(target.position, lungePos, Vector3.zero) + (Vector3.right) + (Vector3.up * Vector3.Distance(transform.position,arm[0].position)/ 15);
                 clawdamage.dmultiplier = (armdir.magnitude * speed) / 3 * Time.deltaTime;
 
                 // The lunge ends when the arm is over 80 units out or within 5 of the target.
@@ -362,10 +362,10 @@ public class LostInnocence : Boss
 
                     if(allchildrendead && ((int)attackBuffer % 2!=0 && (int)attackBuffer % 3 != 0) && children.Count <= 20)
                     {
-                        GameObject wait= Instantiate(Lizard, arm[0].position, Quaternion.identity);
+                        GameObject spawned= Instantiate(Lizard, arm[0].position, Quaternion.identity);
                         // The controller is expected on the first child of the first child of the
                         // spawned prefab.
-                        LChildController child= wait.transform.GetChild(0).GetChild(0).GetComponent<LChildController>();
+                        LChildController child= spawned.transform.GetChild(0).GetChild(0).GetComponent<LChildController>();
 
                     //children.Count is amount of lizards made. each one is added to the list and will 
                     //be treated as an object with health.
@@ -379,8 +379,8 @@ public class LostInnocence : Boss
                     arm[0].eulerAngles += ((Vector3.forward *50) +(Vector3.right * Mathf.Sin(Time.time*2)*5)) * Time.deltaTime;
                     clawdamage.dmultiplier = 20;
 
-                    arm[0].eulerAngles = p.LookAt(target.position, lungePos, new Vector3(0, 0, 0)) + (Vector3.right)+ (Vector3.forward * Vector3.Distance(transform.position,arm[0].position)/ 15);
-                    desiredRotation = p.LookAt(target.position, transform.position, new Vector3(0, 0, 0));
+                    arm[0].eulerAngles = p.LookAt(target.position, lungePos, Vector3.zero) + (Vector3.right)+ (Vector3.forward * Vector3.Distance(transform.position,arm[0].position)/ 15);
+                    desiredRotation = p.LookAt(target.position, transform.position, Vector3.zero);
 
                     if (Vector3.Distance(transform.position, target.position) > 20)
                     {
@@ -440,7 +440,7 @@ public class LostInnocence : Boss
                     clawdamage.dmultiplier = 17;
 
                     arm[0].localPosition = armpos;
-                    arm[0].localEulerAngles = new Vector3(0, 0, 0);
+                    arm[0].localEulerAngles = Vector3.zero;
                     arm[1].eulerAngles += Vector3.up * 800 * Time.deltaTime;//rollback
                     }
 
