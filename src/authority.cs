@@ -103,10 +103,10 @@ public class authority : MonoBehaviour
                 }
             } 
 
-            bool wawa = p.SendText(transform, "talk to authority",new string[] {shpiel[curtext]}, null, false,30);
+            bool sent = p.SendText(transform, "talk to authority",new string[] {shpiel[curtext]}, null, false,30);
             // Moves to the next line of shpiel only when SendText returns true, wrapping at the
             // end.
-            curtext = (curtext+(wawa==true ? 1:0))%shpiel.Length;
+            curtext = (curtext+(sent==true ? 1:0))%shpiel.Length;
             
             // A running challenge ends as won once 30 entries are queued.
             if (slideline.Count == 30 && p.players[0].d.challenge) {

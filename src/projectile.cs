@@ -67,13 +67,13 @@ public class Projectile : MonoBehaviour
             // Searches every enemy-tagged object each frame, so the cost grows with the enemy
             // count.
             enemys = GameObject.FindGameObjectsWithTag("enemy");
-            var ttarg = float.PositiveInfinity;
+            var closestdist = float.PositiveInfinity;
             foreach (GameObject go in enemys)
             {
                 var dist = Vector3.Distance(transform.position, go.transform.position);
-                if (dist < ttarg)
+                if (dist < closestdist)
                 {
-                    ttarg = dist;
+                    closestdist = dist;
                     target = go.transform;
                 }
             }
@@ -88,7 +88,7 @@ public class Projectile : MonoBehaviour
         }
     }
 
-    public IEnumerator Shoot(Transform instantiator, Transform target2)
+    public IEnumerator Shoot(Transform instantiator, Transform shottarget)
     {
         // Short delay so that fields set right after Instantiate, such as clone, are in place
         // before firing.
@@ -106,7 +106,7 @@ public class Projectile : MonoBehaviour
                 bool toggle = true;
                 // Integer division: with count 2 this gives 22, and with a count above 45 it gives
                 // 0. A count of 0 throws.
-                float tin = 45 / count;
+                float angle = 45 / count;
                 for (int i = 0; i < count; i++)
                 {
                     // loop starts at 1, so count - 1 copies are made and the original is the last
@@ -120,25 +120,25 @@ public class Projectile : MonoBehaviour
                         {
                             // Alternates plus and minus 15 degrees so the copies fan out on both
                             // sides.
-                            tin = tin + 15f;
+                            angle = angle + 15f;
                             toggle = false;
                         }
                         else
                         {
-                            tin = tin - 15f;
+                            angle = angle - 15f;
                             toggle = true;
 
                         }
-                        Vector3 newdir = Quaternion.LookRotation(target2.position - transform.position).eulerAngles;
-                        go.GetComponent<Transform>().rotation = Quaternion.Euler(newdir);
+                        Vector3 newdir = Quaternion.LookRotation(shottarget.position - transform.position).eulerAngles;
+                        go.transform.rotation = Quaternion.Euler(newdir);
                         // The yaw offset is multiplied by count, so the fan widens as count grows.
-                        go.GetComponent<Transform>().Rotate(0, tin * count, 0, Space.Self);
+                        go.transform.Rotate(0, angle * count, 0, Space.Self);
                         go.GetComponent<Rigidbody>().AddForce(go.transform.forward * speed);
 
                     }
                 }
 
-                Vector3 dir = Quaternion.LookRotation(target2.position - transform.position).eulerAngles;
+                Vector3 dir = Quaternion.LookRotation(shottarget.position - transform.position).eulerAngles;
                 this.transform.rotation = Quaternion.Euler(dir);
                 rb.AddForce(this.transform.forward * speed);
             }
@@ -147,8 +147,8 @@ public class Projectile : MonoBehaviour
     /// <summary>
     /// Entry point for other scripts that want to fire with an explicit target.
     /// </summary>
-    public void ShootC(Transform instantiator, Transform target2)
+    public void ShootC(Transform instantiator, Transform shottarget)
     {
-        StartCoroutine(Shoot(instantiator, target2));
+        StartCoroutine(Shoot(instantiator, shottarget));
     }
 }

@@ -46,8 +46,8 @@ public class Sightling : Being
         Vector4 brow = br.material.GetColor("_MainColor");
         br.material.SetColor("_MainColor",
             Vector4.Lerp(
-                new Vector4(brow.x, brow.y, brow.z,brow.w),
-                new Vector4(Color.gray.r, Color.gray.g, Color.gray.b,Color.gray.a),UnityEngine.Random.Range(0,10)/ 7f));
+                brow,
+                Color.gray,UnityEngine.Random.Range(0,10)/ 7f));
         p.AddInterest(transform);
     }
 
