@@ -94,12 +94,12 @@ public class Dmanager : MonoBehaviour
         counter.transform.localScale = Vector3.one / 3f * timer;
         
         // list the remaining conditions
-        var s = "";
+        var conditiontext = "";
         // Walks counts, not conditionlist, so both lists must stay the same length or this indexes
         // past the shorter one.
         for(int i = 0; i < counts.Count; i++)
         {
-            s += conditionlist[i] + ": " + counts[i] + System.Environment.NewLine;
+            conditiontext += conditionlist[i] + ": " + counts[i] + System.Environment.NewLine;
         }
         
         // lower the timer over time
@@ -156,7 +156,7 @@ public class Dmanager : MonoBehaviour
 
             if(p.hall.isboss == false)
             {
-                consoled = "The Path of Healing:\n" + s;
+                consoled = "The Path of Healing:\n" + conditiontext;
             }
             else
             {
@@ -178,7 +178,7 @@ public class Dmanager : MonoBehaviour
         }
 
         // everything else is to do with challenge mode
-        var cons = "";
+        var challengetext = "";
         // Falling longer than range sends the player back to the first player's challenge spawn,
         // not its own.
         if(playerscript.airtime > range)
@@ -194,7 +194,7 @@ public class Dmanager : MonoBehaviour
         {
             if(challengetype.Contains("wave"))
             {
-                cons += "Wave " + wavecount;
+                challengetext += "Wave " + wavecount;
 
                 // respawn is false while repopulatewave is still spawning, which keeps an empty
                 // list from ending a wave twice.
@@ -243,7 +243,7 @@ public class Dmanager : MonoBehaviour
 
             if(challengetype.Contains("race"))
             {
-                cons += "Race to the goal!";
+                challengetext += "Race to the goal!";
                 if(goal && p.players.Any((player) => Vector3.Distance(player.transform.position, goal.position) < 5))
                 {
                     Debug.Log("im trying");
@@ -261,7 +261,7 @@ public class Dmanager : MonoBehaviour
             }
             for(int i = 0; i < p.players.Length; i++)
             {
-                p.players[i].d.consoled = cons + "\nChallenges:\n" + s  + "Time Left: " + challengetime;
+                p.players[i].d.consoled = challengetext + "\nChallenges:\n" + conditiontext  + "Time Left: " + challengetime;
             }
         }
     }

@@ -8,7 +8,7 @@ public class EldingRin : MonoBehaviour
     public float lerpspeed = 15;
     public PlayerController controller;
 
-    public Vector3 endypos = new Vector3(0, 0, 0);
+    public Vector3 endypos = Vector3.zero;
     public float uselimit = 1.0f;
 
     public bool starttravel;
